@@ -1,0 +1,2 @@
+public class OverModel : Singleton<OverModel> {
+}
