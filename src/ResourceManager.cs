@@ -48,11 +48,11 @@ public class ResourceManager
         return ret;
     }
 
-    public static T LoadResource<T>(String path, bool caching) where T : UnityEngine.Object {
+    public static T LoadResource<T>(String path, bool caching = false) where T : UnityEngine.Object {
         return Resources.Load<T>(path);
     }
 
-    public static GameObject LoadPrefab(String path, bool caching) {
+    public static GameObject LoadPrefab(String path, bool caching = false) {
         return LoadResource(path, caching, 0) as GameObject;
     }
 
@@ -60,7 +60,7 @@ public class ResourceManager
         return Resources.Load<Font>(path);
     }
 
-    public static Sprite LoadSprite(String path, bool caching) {
+    public static Sprite LoadSprite(String path, bool caching = false) {
         try {
             return LoadResource(path, caching, TYPE_SPRITE) as Sprite;
         } catch (FileNotFoundException e) {

@@ -115,7 +115,7 @@ public class TableCard : MonoBehaviour {
 		InitCardObj();
 	}
 
-	public void InitBonusBottom(GameObject _cardObj, CardInfo info, bool isSuper) {
+	public void InitBonusBottom(GameObject _cardObj, CardInfo info, bool isSuper = false) {
 		cardType = isSuper ? CardType.SUPER : CardType.BONUS_BOTTOM;
 		cardObj = _cardObj;
 		cardObj.transform.localRotation = Quaternion.Euler(Vector3.zero);

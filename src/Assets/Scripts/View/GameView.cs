@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using static UnityEngine.Object;
 public class GameView : UIBase
 {
     private Animator rootAnimator;

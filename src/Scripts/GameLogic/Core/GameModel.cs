@@ -340,7 +340,7 @@ public class GameModel : Singleton<GameModel> {
             bottomList[i].DoBottomMove(isRight);
         }
     }
-    public void AddBottomListAtLast(TableCard card, bool needMove) {
+    public void AddBottomListAtLast(TableCard card, bool needMove = false) {
         card.SetBottomIndex(bottomList.Count);
         bottomList.Add(card);
         if (needMove) {
@@ -405,7 +405,7 @@ public class GameModel : Singleton<GameModel> {
             }
         }
     }
-    public void CheckBonusWithoutF(object[] param) {
+    public void CheckBonusWithoutF(object[] param = null) {
         for (int i = 0; i < bonusWithoutFList.Count; i++) {
             bonusWithoutFList[i].CheckBonusWithoutF();
         }
@@ -437,7 +437,7 @@ public class GameModel : Singleton<GameModel> {
         rx += 150f;
         return rx;
     }
-    public void AddTableCard(int id, bool dispose) {
+    public void AddTableCard(int id, bool dispose = false) {
         inTableList.Add(tableList[id]);
         if (dispose) {
             disposedTableList.Remove(tableList[id]);

@@ -4,6 +4,15 @@ using UnityEngine.UI;
 
 public class MenuView : UIBase {
 
+    /// <summary>
+    /// 菜单从哪里打开 (OnShow 的参数): 地图, 局内, 章节页的设置按钮
+    /// </summary>
+    public enum MenuType {
+        MENU_MAP = 0,
+        MENU_GAME = 1,
+        MENU_SETTING = 2,
+    }
+
     private const string QuitAppTitle = "Quit the game?";
     private const string QuitAppContent = "Are you sure you want to \nquit the game?";
     private const string QuitGameTitle = "Quit the level?";

@@ -1,0 +1,22 @@
+/// <summary>
+/// 事件驱动类的单例基类
+/// </summary>
+public class EventSingleton<T> where T : class, new()
+{
+    private static T _instance;
+
+    public static T Instance
+    {
+        get
+        {
+            if (_instance == null)
+                _instance = new T();
+            return _instance;
+        }
+    }
+
+    public static T GetInstance()
+    {
+        return Instance;
+    }
+}
