@@ -45,8 +45,8 @@ public static class Program
                     Act(arg.Substring(0, cut), go => EngineHost.Drag(go, dx));
                     break;
                 case "show":
-                    GameObject root = arg.Length == 0 ? GameObject.Find("Canvas") : EngineHost.Find(arg);
-                    Console.Write(root == null ? "no object " + arg + "\n" : EngineHost.Print(root));
+                    GameObject root = arg.Length == 0 ? null : EngineHost.Find(arg);
+                    Console.Write(arg.Length > 0 && root == null ? "no object " + arg + "\n" : EngineHost.Print(root));
                     break;
                 case "quit":
                     return 0;

@@ -228,14 +228,18 @@ namespace UnityEngine
             return node.children.Find(c => c.go.name == name && c.go.active) ?? node.children.Find(c => c.go.name == name);
         }
 
-        // The renderer's stand-in: the active tree from root, one object a line, two spaces a level, with the text of
-        // Texts, the sprite of Images, colours other than white, the Animator state and behaviours that are off.
+        // The renderer's stand-in: the active tree from root (null: every scene root), one object a line, two spaces a
+        // level, with the text of Texts, the sprite of Images, colours other than white, the Animator state and
+        // behaviours that are off.
         public static string Print(GameObject root)
         {
             StringBuilder sb = new StringBuilder();
-            if (root)
+            foreach (GameObject go in root is null ? roots.ToArray() : new[] { root })
             {
-                Print(root, 0, sb);
+                if (go)
+                {
+                    Print(go, 0, sb);
+                }
             }
             return sb.ToString();
         }
