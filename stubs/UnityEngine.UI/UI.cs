@@ -52,8 +52,15 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ScrollRect : UIBehaviour
+    // A drag moves the content (the default child Viewport/Content: prefabs here hold no references) with the pointer.
+    public class ScrollRect : UIBehaviour, IDragHandler
     {
+        public void OnDrag(PointerEventData eventData)
+        {
+            Transform content = transform.Find("Viewport/Content");
+            content.localPosition = content.localPosition + (Vector3)eventData.delta;
+        }
+
         // No inertial scrolling is simulated, so there is never movement to stop.
         public void StopMovement()
         {

@@ -57,6 +57,13 @@ namespace UnityEngine
 
         public bool GetBool(int id) => GetBool(NameOf(id));
 
+        internal void ResetState()
+        {
+            state = null;
+            integers.Clear();
+            booleans.Clear();
+        }
+
         // Advancing the animation by hand: no clips exist, so the state stays as recorded.
         public void Update(float deltaTime)
         {

@@ -94,8 +94,9 @@ namespace UnityEngine
             RunDestroys();
         }
 
-        // Pointer down, up and click, each to the first object from go up that has an active and enabled handler, then
-        // one frame with the mouse button down. False (and nothing happens) if go is missing or inactive.
+        // Pointer down, then a frame with the mouse button down; pointer up and click (on release, as Unity: that frame the
+        // button is no longer "down"), then a frame. Each goes to the first object from go up that has an active and
+        // enabled handler. False (and nothing happens) if go is missing or inactive.
         public static bool Click(GameObject go)
         {
             if (!go || !go.activeInHierarchy)
@@ -107,14 +108,15 @@ namespace UnityEngine
             try
             {
                 Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
-                Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
-                Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
                 Frame();
             }
             finally
             {
                 Input.mouseDown = false;
             }
+            Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+            Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+            Frame();
             return true;
         }
 

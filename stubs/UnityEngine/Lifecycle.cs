@@ -119,7 +119,8 @@ namespace UnityEngine
             }
         }
 
-        // After SetActive or SetParent: newly active objects wake up; newly inactive ones lose their coroutines.
+        // After SetActive or SetParent: newly active objects wake up; newly inactive ones lose their coroutines, and
+        // their Animators go back to the default state, as Unity's do when disabled.
         internal static void HierarchyActiveChanged(GameObject go, bool wasActive)
         {
             bool isActive = go.activeInHierarchy;
@@ -136,6 +137,19 @@ namespace UnityEngine
                         Finish(c);
                     }
                 }
+                ResetAnimators(go);
+            }
+        }
+
+        private static void ResetAnimators(GameObject go)
+        {
+            foreach (Component c in go.components)
+            {
+                (c as Animator)?.ResetState();
+            }
+            foreach (Transform child in go.transform.children)
+            {
+                ResetAnimators(child.go);
             }
         }
 
