@@ -65,6 +65,24 @@ public sealed class GameSession : IDisposable
         return EngineHost.Print(Find(path));
     }
 
+    // Plays the level on the table to its end as a player would: a table card that fits the open one (any card on a
+    // wild), else a card drawn, else a wild (the profile must own wilds and show the wild button).
+    public void PlayLevel()
+    {
+        GameModel model = Singleton<GameModel>.Instance;
+        for (int step = 0; EventSingleton<GameController>.Instance.state == GameState.InGame; step++)
+        {
+            Assert.True(step < 200, "the level does not end");
+            TableCard fit = model.inTableList.Find(c => c.GetTrigger() &&
+                (model.curCoreCard.GetCardType() == CardType.SUPER || model.CanEliminate(c.GetID(), model.curCoreCard)));
+            if (fit != null)
+                Assert.True(EngineHost.Click(fit.GetObj()));
+            else
+                Click(model.bottomList.Count > 0 ? "Second/GameView/BottomArea/BtnSupply" : "Second/GameView/BottomUI/ButtonGroup/Super/BtnSuper", 0);
+            Wait(1.5f);
+        }
+    }
+
     public void Dispose()
     {
         Assert.Empty(EngineHost.Errors);

@@ -71,6 +71,7 @@ public class CardGroup : Singleton<CardGroup>
         assignCard.Clear();
         ranList.Clear();
         bonusCardDic.Clear();
+        poolDataList.Clear();
 
         int index = 0;
 
