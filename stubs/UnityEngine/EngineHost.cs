@@ -56,11 +56,11 @@ namespace UnityEngine
             return operation;
         }
 
-        // Runs ceil(seconds * 60) frames.
+        // Runs ceil(seconds * 60) frames; none after Application.Quit, as the player stops.
         public static void Step(float seconds)
         {
             int frames = (int)Math.Ceiling(seconds * 60 - 1e-4);
-            for (int i = 0; i < frames; i++)
+            for (int i = 0; i < frames && !QuitRequested; i++)
             {
                 Frame();
             }

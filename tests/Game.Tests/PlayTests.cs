@@ -38,14 +38,14 @@ public class PlayTests
         return Model.inTableList.Find(c => c.GetTrigger() && Model.CanEliminate(c.GetID(), Model.curCoreCard) == fits);
     }
 
-    public static void Play(GameSession game, TableCard card)
+    internal static void Play(GameSession game, TableCard card)
     {
         Assert.True(EngineHost.Click(card.GetObj()));
         game.Wait(1.5f);
     }
 
     // One move as a player makes it: a fitting table card that may be played, else a card from the stock.
-    public static void Step(GameSession game, System.Predicate<TableCard> allowed)
+    internal static void Step(GameSession game, System.Predicate<TableCard> allowed)
     {
         TableCard fit = Model.inTableList.Find(c => c.GetTrigger() && allowed(c) && Model.CanEliminate(c.GetID(), Model.curCoreCard));
         if (fit != null)
