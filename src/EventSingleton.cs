@@ -1,22 +1,6 @@
 /// <summary>
-/// 事件驱动类的单例基类
+/// 事件驱动类(事件管理器、各控制器)的单例基类
 /// </summary>
-public class EventSingleton<T> where T : class, new()
+public class EventSingleton<T> : Singleton<T> where T : class, new()
 {
-    private static T _instance;
-
-    public static T Instance
-    {
-        get
-        {
-            if (_instance == null)
-                _instance = new T();
-            return _instance;
-        }
-    }
-
-    public static T GetInstance()
-    {
-        return Instance;
-    }
 }

@@ -8,10 +8,6 @@ public class SingletonController<T> : EventSingleton<T> where T : class, new()
         get { return EventSingleton<EventManager>.Instance; }
     }
 
-    public virtual void Initialize()
-    {
-    }
-
     public virtual void UnInitialize()
     {
     }
