@@ -5,11 +5,9 @@ using UnityEngine.UI;
 public class MenuView : UIBase {
 
     /// <summary>
-    /// 菜单从哪里打开 (OnShow 的参数): 地图, 局内, 章节页的设置按钮
+    /// 菜单从哪里打开 (OnShow 的参数; 地图传 0, 局内传 1): 章节页的设置按钮
     /// </summary>
     public enum MenuType {
-        MENU_MAP = 0,
-        MENU_GAME = 1,
         MENU_SETTING = 2,
     }
 
