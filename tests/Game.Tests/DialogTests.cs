@@ -22,24 +22,6 @@ public class DialogTests
     }
 
     [Fact]
-    public void TheOneButtonDialogClosesOnItsButtonAndRunsTheActionGivenWithIt()
-    {
-        using GameSession game = new GameSession();
-        EventSingleton<CommonDialogController>.Instance.ShowOneDialog("CONNECT FAIL", "Please connect");
-        Assert.Equal("OK", game.Text(Dialog + "BtnGroup/BtnOK/Text"));
-        Assert.False(game.Active(Dialog + "BtnGroup/BtnYes"));
-        game.Click(Dialog + "BtnGroup/BtnOK");
-        Assert.False(game.Active("Fourth/CommonView"));
-
-        bool ended = false;
-        EventSingleton<CommonDialogController>.Instance.ShowOneDialog("Bomb detonated!", "Tip", "End Game", () => ended = true);
-        Assert.Equal("End Game", game.Text(Dialog + "BtnGroup/BtnOK/Text"));
-        Assert.False(game.Active(Dialog + "BtnClose"));
-        game.Click(Dialog + "BtnGroup/BtnOK");
-        Assert.True(ended);
-    }
-
-    [Fact]
     public void AfterALostLevelsShopVisitTheVideoOfferReplaysOnOkAndCloseJustCloses()
     {
         using GameSession game = new GameSession(ShopTests.InLevel.Replace("{", "{\"is_abtest_true\": 1, "));

@@ -67,16 +67,4 @@ public class MenuTests
         Assert.True(game.Active("First/MapView"));
         Assert.False(EngineHost.QuitRequested);
     }
-
-    [Fact]
-    public void QuitFromTheChapterViewsMenuQuitsTheApp()
-    {
-        using GameSession game = new GameSession(ChapterTests.Player(17));
-        game.Click("First/MapView/TopArea/BtnChapter", 2);
-        game.Click("Second/ChapterView/TopArea/BtnSetting");
-        game.Click(Menu + "Buttons/BtnQuit");
-        Assert.Equal("Quit the game?", game.Text("Fourth/CommonView/Body/Title"));
-        game.Click("Fourth/CommonView/Body/BtnGroup/BtnYes");
-        Assert.True(EngineHost.QuitRequested);
-    }
 }

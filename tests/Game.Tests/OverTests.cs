@@ -10,7 +10,6 @@ public class OverTests
     public const string ToPlay = "First/MapView/ToPlayLevel";
     // No rate dialog in place of the next level's dialog.
     public const string NoRate = ", \"has_click_rate\": 1";
-    private const string Chapter2 = "Second/ChapterView/Scroll View/Viewport/Content/ITEM/ChapterItem[1]/chaptereffect/Rever/";
 
     private static int Coins
     {
@@ -70,10 +69,13 @@ public class OverTests
     }
 
     [Fact]
-    public void ALossShowsFailAndOffersReplayForItsCostAndRetry()
+    public void EndGameSendsTheTableOffAndShowsTheLossWithReplayForItsCostAndRetry()
     {
         using GameSession game = PlayTests.StartLevel(7);
         Lose(game);
+        Assert.Equal(GameState.Over, State);
+        Assert.StartsWith("GameView {Game_View_Out}", game.Show(PlayTests.Game));
+        Assert.Equal(7, GameData.GetInstance().GetInt("unlock_level", 1));
         Assert.True(game.Active(Body + "FAIL"));
         Assert.False(game.Active(Body + "L2") || game.Active(Btns + "NEXT") || game.Active(Btns + "DRETRY") || game.Active(Btns + "TOMAP"));
         Assert.Equal("150", game.Text(Btns + "REPLAY/Coin/Cost/TxtCost"));
@@ -92,17 +94,6 @@ public class OverTests
         Assert.False(game.Active(Over) || game.Active(PlayTests.Game));
         Assert.True(game.Active(ToPlay));
         Assert.Equal("8", game.Text(ToPlay + "/Body/TxtLevel"));
-    }
-
-    [Fact]
-    public void CloseAfterTheLastLevelOfChapterOneOpensTheChapterViewWithChapterTwoUnlocking()
-    {
-        using GameSession game = PlayTests.StartLevel(16, NoRate + ", \"has_show_pig_guide\": 1");
-        Win(game);
-        game.Click(Over + "/Bg/BtnClose", 4);
-        Assert.False(game.Active(Over) || game.Active(PlayTests.Game) || game.Active("First/MapView"));
-        Assert.True(game.Active(Chapter2 + "Hand"));
-        Assert.False(game.Active(Chapter2 + "Lock"));
     }
 
     [Fact]

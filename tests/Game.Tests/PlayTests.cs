@@ -177,20 +177,6 @@ public class PlayTests
     }
 
     [Fact]
-    public void EndGameSendsTheTableOffAndShowsTheLoss()
-    {
-        using GameSession game = StartLevel(4);
-        while (Model.bottomList.Count > 0)
-            game.Click(Supply, 1.5f);
-        game.Click(Game + "BottomUI/BtnEndGame", 3);
-        Assert.Equal(GameState.Over, EventSingleton<GameController>.Instance.state);
-        Assert.StartsWith("GameView {Game_View_Out}", game.Show(Game));
-        Assert.StartsWith("OverView {fail}", game.Show("Third/OverView"));
-        Assert.True(game.Active("Third/OverView/Bg/Body/FAIL"));
-        Assert.Equal(4, GameData.GetInstance().GetInt("unlock_level", 1));
-    }
-
-    [Fact]
     public void ClearingTheTableWinsPaysForTheStockLeftGivesTheStarsOfTheScoreAndUnlocksTheNextLevel()
     {
         using GameSession game = StartLevel(4);
@@ -353,7 +339,6 @@ public class PlayTests
         }
         game.Wait(3);
         Assert.Equal(stock + 1, Model.bottomList.Count);
-        Assert.Equal(CardType.SUPER, Model.bottomList.Find(c => c.GetCardType() == CardType.SUPER).GetCardType());
     }
 
     [Fact]

@@ -66,19 +66,27 @@ public class ShopTests
     }
 
     [Fact]
-    public void APaidPurchaseCreditsTheCoinsAndItemsAndListsThem()
+    public void APaidPurchaseCountsTheCoinsUpCreditsTheItemsAndListsThemAndCostsCountDown()
     {
-        using GameSession game = new GameSession();
+        using GameSession game = new GameSession("{\"unlock_level\": 4}");
+        StartLevel4(game, 0.1f);
+        Assert.Equal("900", game.Text(Counter));
+        game.Wait(10);
         IapManager.TestPurchasesSucceed = true;
-        game.Click(MapCoin, 3);
-        game.Click(Home + "BodyPacks/Item/Pack/BtnBuy");
+        game.Click(Game + "TopArea/CoinGroup/BtnCoin", 3);
+        game.Click(Home + "BodyPacks/Item/Pack/BtnBuy", 0.25f);
+        Assert.InRange(int.Parse(game.Text(Counter), NumberStyles.AllowThousands, CultureInfo.InvariantCulture), 901, 6899);
+        game.Wait(1);
+        Assert.Equal("6,900", game.Text(Counter));
         Assert.Equal("6,000", game.Text(Shop + "PaySuccess/Goods/Coins/Coins"));
         Assert.Equal("x3", game.Text(Shop + "PaySuccess/Goods/Other/Undo/Num"));
         Assert.Equal("x2", game.Text(Shop + "PaySuccess/Goods/Other/FreePlay/Num"));
-        Assert.Equal("7,000", game.Text(Counter));
         game.Click(Shop + "PaySuccess/BtnGet");
         game.Click(Shop + "Glass/BtnClose");
-        game.Click(StartTests.LevelItem + "[0]/Choose/ChooseBg");
+        game.Click(Game + "BottomUI/Menu/BtnMenu");
+        game.Click("Fourth/MenuView/Buttons/BtnQuit");
+        game.Click("Fourth/CommonView/Body/BtnGroup/BtnYes", 3);
+        game.Click(StartTests.LevelItem + "[3]/Choose/ChooseBg");
         Assert.Equal("Free x 2", game.Text("First/MapView/ToPlayLevel/Body/Coin/Free"));
         Assert.Equal(3, SingletonManager<OwnManager>.Instance.GetOwn("ownitem_wild"));
     }
@@ -167,21 +175,5 @@ public class ShopTests
         FeesAre(Color.white);
         SingletonManager<CoinManager>.Instance.CostCoin(1000, View.GameView);
         FeesAre(Color.red);
-    }
-
-    [Fact]
-    public void TheCoinCounterCountsUpOnGainsAndDownOnCosts()
-    {
-        using GameSession game = new GameSession("{\"unlock_level\": 4}");
-        IapManager.TestPurchasesSucceed = true;
-        game.Click(MapCoin, 3);
-        game.Click(Home + "BodyHPacks/Item/HPack[0]/BtnPrice", 0.25f);
-        Assert.InRange(int.Parse(game.Text(Counter), NumberStyles.AllowThousands, CultureInfo.InvariantCulture), 1001, 2199);
-        game.Wait(1);
-        Assert.Equal("2,200", game.Text(Counter));
-        game.Click(Shop + "PaySuccess/BtnGet");
-        game.Click(Shop + "Glass/BtnClose");
-        StartLevel4(game, 0.1f);
-        Assert.Equal("2,100", game.Text(Counter));
     }
 }

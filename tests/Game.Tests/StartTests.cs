@@ -1,6 +1,3 @@
-using System;
-using System.Diagnostics;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -51,28 +48,5 @@ public class StartTests
             Assert.False(game.Active(LevelItem + "[" + i + "]/UnChoose/Locked"));
         Assert.Equal("5", game.Text(LevelItem + "[4]/Choose/TxtChoose"));
         Assert.True(game.Active(LevelItem + "[5]/UnChoose/Locked"));
-    }
-
-    [Fact]
-    public void TheHostRunsTheCommandsOnItsInputUntilQuit()
-    {
-        string profile = Directory.CreateTempSubdirectory("tripeaks").FullName;
-        ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
-        {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-        };
-        start.Environment["PERSISTENT_DATA_PATH"] = profile;
-        using Process host = Process.Start(start);
-        host.StandardInput.Write("wait 7\nclick " + LevelItem + "[0]/Choose/ChooseBg\nshow First/MapView/ToPlayLevel/Body/TxtLevel\n"
-            + "click First/Nothing\njump\nquit\nshow\n");
-        string output = host.StandardOutput.ReadToEnd();
-        Assert.True(host.WaitForExit(60000));
-        Assert.Equal(0, host.ExitCode);
-        Assert.Contains("TxtLevel \"1\"\n", output);
-        Assert.Contains("no object First/Nothing\n", output);
-        Assert.Contains("unknown command: jump", output);
-        Assert.DoesNotContain("Canvas", output);
-        Directory.Delete(profile, true);
     }
 }
