@@ -1,7 +1,6 @@
 // Stand-in for DOTween's shortcut and settings extensions (not available here): the DOxxx calls the game makes.
 using System;
 using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -9,7 +8,7 @@ namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
-        public static TweenerCore<Quaternion, Vector3, QuaternionOptions> DOLocalRotate(this Transform target,
+        public static TweenerCore<Vector3> DOLocalRotate(this Transform target,
             Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
             return Rotate(target, endValue, duration, mode, () => target.localRotation.eulerAngles,
@@ -17,19 +16,19 @@ namespace DG.Tweening
         }
 
         // World rotation: rotation is not composed with the parents' here, so it is the same as the local one.
-        public static TweenerCore<Quaternion, Vector3, QuaternionOptions> DORotate(this Transform target,
+        public static TweenerCore<Vector3> DORotate(this Transform target,
             Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
             return Rotate(target, endValue, duration, mode, () => target.eulerAngles, v => target.eulerAngles = v);
         }
 
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMove(this Transform target, Vector3 endValue,
+        public static TweenerCore<Vector3> DOLocalMove(this Transform target, Vector3 endValue,
             float duration, bool snapping = false)
         {
             return Move(target, duration, () => target.localPosition, v => target.localPosition = v, s => endValue);
         }
 
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMoveX(this Transform target, float endValue,
+        public static TweenerCore<Vector3> DOLocalMoveX(this Transform target, float endValue,
             float duration, bool snapping = false)
         {
             return Move(target, duration, () => target.localPosition,
@@ -37,7 +36,7 @@ namespace DG.Tweening
                 s => new Vector3(endValue, s.y, s.z));
         }
 
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMoveY(this Transform target, float endValue,
+        public static TweenerCore<Vector3> DOLocalMoveY(this Transform target, float endValue,
             float duration, bool snapping = false)
         {
             return Move(target, duration, () => target.localPosition,
@@ -45,13 +44,13 @@ namespace DG.Tweening
                 s => new Vector3(s.x, endValue, s.z));
         }
 
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOMove(this Transform target, Vector3 endValue,
+        public static TweenerCore<Vector3> DOMove(this Transform target, Vector3 endValue,
             float duration, bool snapping = false)
         {
             return Move(target, duration, () => target.position, v => target.position = v, s => endValue);
         }
 
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveX(this Transform target, float endValue,
+        public static TweenerCore<Vector3> DOMoveX(this Transform target, float endValue,
             float duration, bool snapping = false)
         {
             return Move(target, duration, () => target.position,
@@ -59,13 +58,13 @@ namespace DG.Tweening
                 s => new Vector3(endValue, s.y, s.z));
         }
 
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOScale(this Transform target, Vector3 endValue,
+        public static TweenerCore<Vector3> DOScale(this Transform target, Vector3 endValue,
             float duration)
         {
             return Move(target, duration, () => target.localScale, v => target.localScale = v, s => endValue);
         }
 
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOScaleX(this Transform target, float endValue,
+        public static TweenerCore<Vector3> DOScaleX(this Transform target, float endValue,
             float duration)
         {
             return Move(target, duration, () => target.localScale,
@@ -74,14 +73,14 @@ namespace DG.Tweening
         }
 
         // An axis tween writes only its axis, so other code may move the others meanwhile (as DOTween's axis constraint).
-        private static TweenerCore<Vector3, Vector3, VectorOptions> Move(Transform target, float duration,
+        private static TweenerCore<Vector3> Move(Transform target, float duration,
             Func<Vector3> getter, Action<Vector3> setter, Func<Vector3, Vector3> endFrom)
         {
-            return new TweenerCore<Vector3, Vector3, VectorOptions>(target, duration, getter, setter, endFrom, Lerp);
+            return new TweenerCore<Vector3>(target, duration, getter, setter, endFrom, Lerp);
         }
 
         // Euler angles: Fast takes the shortest way on each axis, FastBeyond360 the raw difference (full turns).
-        private static TweenerCore<Quaternion, Vector3, QuaternionOptions> Rotate(Transform target, Vector3 endValue,
+        private static TweenerCore<Vector3> Rotate(Transform target, Vector3 endValue,
             float duration, RotateMode mode, Func<Vector3> getter, Action<Vector3> setter)
         {
             Func<Vector3, Vector3> endFrom = s => endValue;
@@ -90,7 +89,7 @@ namespace DG.Tweening
                 endFrom = s => new Vector3(s.x + Shortest(s.x, endValue.x), s.y + Shortest(s.y, endValue.y),
                     s.z + Shortest(s.z, endValue.z));
             }
-            return new TweenerCore<Quaternion, Vector3, QuaternionOptions>(target, duration, getter, setter, endFrom,
+            return new TweenerCore<Vector3>(target, duration, getter, setter, endFrom,
                 Lerp);
         }
 
@@ -116,41 +115,41 @@ namespace DG.Tweening
 
     public static class DOTweenModuleUI
     {
-        public static TweenerCore<Color, Color, ColorOptions> DOColor(this Image target, Color endValue, float duration)
+        public static TweenerCore<Color> DOColor(this Image target, Color endValue, float duration)
         {
             return ColorTween(target, duration, v => target.color = v, s => endValue);
         }
 
-        public static TweenerCore<Color, Color, ColorOptions> DOFade(this Image target, float endValue, float duration)
+        public static TweenerCore<Color> DOFade(this Image target, float endValue, float duration)
         {
             return Fade(target, endValue, duration);
         }
 
-        public static TweenerCore<Color, Color, ColorOptions> DOFade(this Text target, float endValue, float duration)
+        public static TweenerCore<Color> DOFade(this Text target, float endValue, float duration)
         {
             return Fade(target, endValue, duration);
         }
 
-        public static TweenerCore<float, float, FloatOptions> DOFillAmount(this Image target, float endValue,
+        public static TweenerCore<float> DOFillAmount(this Image target, float endValue,
             float duration)
         {
             float end = Math.Clamp(endValue, 0f, 1f);
-            return new TweenerCore<float, float, FloatOptions>(target, duration, () => target.fillAmount,
+            return new TweenerCore<float>(target, duration, () => target.fillAmount,
                 v => target.fillAmount = v, s => end, (a, b, t) => a + (b - a) * t);
         }
 
         // A fade writes only the alpha.
-        private static TweenerCore<Color, Color, ColorOptions> Fade(Graphic target, float endValue, float duration)
+        private static TweenerCore<Color> Fade(Graphic target, float endValue, float duration)
         {
             return ColorTween(target, duration,
                 v => target.color = new Color(target.color.r, target.color.g, target.color.b, v.a),
                 s => new Color(s.r, s.g, s.b, endValue));
         }
 
-        private static TweenerCore<Color, Color, ColorOptions> ColorTween(Graphic target, float duration,
+        private static TweenerCore<Color> ColorTween(Graphic target, float duration,
             Action<Color> setter, Func<Color, Color> endFrom)
         {
-            return new TweenerCore<Color, Color, ColorOptions>(target, duration, () => target.color, setter, endFrom,
+            return new TweenerCore<Color>(target, duration, () => target.color, setter, endFrom,
                 (a, b, t) => new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t,
                     a.a + (b.a - a.a) * t));
         }

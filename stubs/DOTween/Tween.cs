@@ -4,25 +4,10 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+// The game only `using`s this namespace: one empty marker type.
 namespace DG.Tweening.Plugins.Options
 {
     public interface IPlugOptions
-    {
-    }
-
-    public struct VectorOptions : IPlugOptions
-    {
-    }
-
-    public struct QuaternionOptions : IPlugOptions
-    {
-    }
-
-    public struct ColorOptions : IPlugOptions
-    {
-    }
-
-    public struct FloatOptions : IPlugOptions
     {
     }
 }
@@ -254,21 +239,19 @@ namespace DG.Tweening
 
 namespace DG.Tweening.Core
 {
-    using DG.Tweening.Plugins.Options;
-
-    // A tween of one value of type T2 (T1 is the stored type, e.g. Quaternion for euler angles).
-    public class TweenerCore<T1, T2, TPlugOptions> : Tweener where TPlugOptions : struct, IPlugOptions
+    // A tween of one value of type T.
+    public class TweenerCore<T> : Tweener
     {
-        private readonly Func<T2> getter;
-        private readonly Action<T2> setter;
-        private readonly Func<T2, T2> endFrom;
-        private readonly Func<T2, T2, float, T2> lerp;
-        private T2 startValue;
-        private T2 endValue;
+        private readonly Func<T> getter;
+        private readonly Action<T> setter;
+        private readonly Func<T, T> endFrom;
+        private readonly Func<T, T, float, T> lerp;
+        private T startValue;
+        private T endValue;
 
         // endFrom gives the end value from the start value read when the tween starts.
-        internal TweenerCore(UnityEngine.Object target, float duration, Func<T2> getter, Action<T2> setter,
-            Func<T2, T2> endFrom, Func<T2, T2, float, T2> lerp) : base(target, duration)
+        internal TweenerCore(UnityEngine.Object target, float duration, Func<T> getter, Action<T> setter,
+            Func<T, T> endFrom, Func<T, T, float, T> lerp) : base(target, duration)
         {
             this.getter = getter;
             this.setter = setter;

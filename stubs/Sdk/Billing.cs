@@ -15,13 +15,9 @@ namespace UnityEngine.Purchasing
 
     public class PurchaseEventArgs
     {
-        internal PurchaseEventArgs(string productId)
+        internal PurchaseEventArgs()
         {
-            this.productId = productId;
         }
-
-        // The bought product's id (Unity IAP has it as purchasedProduct.definition.id).
-        public string productId { get; }
     }
 }
 
@@ -66,7 +62,7 @@ public class IapManager : MonoBehaviour
         Debug.Log("[IapManager] iap " + iapId + (paid ? " paid" : " unpaid"));
         if (paid)
         {
-            onSuccess?.Invoke(new PurchaseEventArgs(iapId));
+            onSuccess?.Invoke(new PurchaseEventArgs());
         }
         else
         {

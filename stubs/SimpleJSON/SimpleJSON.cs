@@ -9,12 +9,7 @@ namespace SimpleJSON
     {
         public static JSONNode Parse(string aJSON)
         {
-            JsonDocumentOptions options = new JsonDocumentOptions
-            {
-                AllowTrailingCommas = true,
-                CommentHandling = JsonCommentHandling.Skip
-            };
-            using (JsonDocument document = JsonDocument.Parse(aJSON, options))
+            using (JsonDocument document = JsonDocument.Parse(aJSON))
             {
                 return From(document.RootElement);
             }
@@ -116,25 +111,13 @@ namespace SimpleJSON
     internal sealed class JSONObject : JSONNode
     {
         private readonly Dictionary<string, JSONNode> dict = new Dictionary<string, JSONNode>();
-        private readonly List<JSONNode> values = new List<JSONNode>();
 
         public override JSONNode this[string aKey] =>
             aKey != null && dict.TryGetValue(aKey, out JSONNode node) ? node : new JSONLazyCreator();
 
-        // By index: the index-th value in file order, as SimpleJSON.
-        public override JSONNode this[int aIndex] =>
-            aIndex >= 0 && aIndex < values.Count ? values[aIndex] : new JSONLazyCreator();
-
-        public override int Count => values.Count;
-
         internal void Add(string key, JSONNode node)
         {
-            if (dict.TryGetValue(key, out JSONNode old))
-            {
-                values.Remove(old);
-            }
             dict[key] = node;
-            values.Add(node);
         }
     }
 

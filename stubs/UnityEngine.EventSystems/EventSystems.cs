@@ -40,15 +40,8 @@ namespace UnityEngine.EventSystems
         void OnEndDrag(PointerEventData eventData);
     }
 
-    public class BaseEventData
-    {
-        internal BaseEventData()
-        {
-        }
-    }
-
     // Positions are screen pixels (1920x1080); there is no camera (screen-space canvas).
-    public class PointerEventData : BaseEventData
+    public class PointerEventData
     {
         internal PointerEventData()
         {

@@ -19,11 +19,7 @@ namespace UnityEngine.UI
         public virtual Material material => graphicMaterial ?? (graphicMaterial = new Material());
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         private float fill = 1f;
 
@@ -36,11 +32,11 @@ namespace UnityEngine.UI
         }
     }
 
-    public class RawImage : MaskableGraphic
+    public class RawImage : Graphic
     {
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         private string content = "";
 

@@ -275,13 +275,11 @@ namespace UnityEngine
         private static void Finish(Coroutine c)
         {
             c.done = true;
-            c.doneFrame = frameCount;
         }
 
         // Runs the routine to its next yield and notes what it waits for (at least until the next frame).
         private static void Advance(Coroutine c)
         {
-            c.child = null;
             c.operation = null;
             c.resumeTime = 0;
             c.resumeFrame = frameCount + 1;
@@ -312,12 +310,6 @@ namespace UnityEngine
                 case AsyncOperation operation:
                     c.operation = operation;
                     break;
-                case Coroutine other:
-                    c.child = other;
-                    break;
-                case IEnumerator nested:
-                    c.child = StartRoutine(c.owner, nested);
-                    break;
             }
         }
 
@@ -326,10 +318,6 @@ namespace UnityEngine
             if (frameCount < c.resumeFrame)
             {
                 return false;
-            }
-            if (c.child != null)
-            {
-                return c.child.done && c.child.doneFrame < frameCount;
             }
             if (c.operation != null)
             {

@@ -55,11 +55,9 @@ namespace UnityEngine
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
         internal bool done;
-        internal int doneFrame;
         internal int resumeFrame;
         internal double resumeTime;
         internal AsyncOperation operation;
-        internal Coroutine child;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {

@@ -20,11 +20,6 @@ namespace UnityEngine
             return TryGetNumber(key, out double number) ? (int)number : defaultValue;
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return TryGetNumber(key, out double number) ? (float)number : defaultValue;
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             if (!Values.TryGetValue(key, out object value))
@@ -36,29 +31,9 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) => Set(key, (double)value);
 
-        // Through the float's shortest text, so 0.1f is stored as 0.1.
-        public static void SetFloat(string key, float value)
-        {
-            Set(key, double.Parse(value.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
-        }
-
         public static void SetString(string key, string value) => Set(key, value ?? "");
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
-
-        public static void DeleteKey(string key)
-        {
-            if (Values.Remove(key))
-            {
-                Save();
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
 
         public static void Save()
         {

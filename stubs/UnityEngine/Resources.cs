@@ -325,18 +325,15 @@ namespace UnityEngine
             }
             if (type == typeof(bool))
             {
-                return value.ValueKind == JsonValueKind.Number ? value.GetDouble() != 0 : value.GetBoolean();
+                return value.GetBoolean();
             }
             if (type.IsEnum)
             {
-                return value.ValueKind == JsonValueKind.String ? Enum.Parse(type, value.GetString()) : Enum.ToObject(type, (long)value.GetDouble());
+                return Enum.ToObject(type, (long)value.GetDouble());
             }
             if (type.IsPrimitive)
             {
-                double number = value.ValueKind == JsonValueKind.String
-                    ? double.Parse(value.GetString(), System.Globalization.CultureInfo.InvariantCulture)
-                    : value.GetDouble();
-                return System.Convert.ChangeType(number, type, System.Globalization.CultureInfo.InvariantCulture);
+                return System.Convert.ChangeType(value.GetDouble(), type, System.Globalization.CultureInfo.InvariantCulture);
             }
             if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
             {

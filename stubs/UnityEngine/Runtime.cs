@@ -12,11 +12,7 @@ namespace UnityEngine
 
         public static float fixedDeltaTime => 1f / 60f;
 
-        public static float time => (float)EngineHost.Now;
-
         public static float realtimeSinceStartup => (float)EngineHost.Now;
-
-        public static int frameCount => EngineHost.frameCount;
     }
 
     public interface ILogger

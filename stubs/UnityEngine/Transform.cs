@@ -74,13 +74,6 @@ namespace UnityEngine
             {
                 return;
             }
-            for (Transform t = p; !(t is null); t = t.parentTransform)
-            {
-                if (ReferenceEquals(t, this))
-                {
-                    throw new System.InvalidOperationException($"Cannot make '{go.name}' a child of its own descendant '{p.go.name}'.");
-                }
-            }
             Vector3 worldPos = position, worldScale = lossyScale;
             Quaternion worldRot = rotation;
             bool wasActive = go.activeInHierarchy;
@@ -130,11 +123,7 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => children[index];
 
-        public int GetSiblingIndex() => parentTransform is null ? 0 : parentTransform.children.IndexOf(this);
-
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         public void SetSiblingIndex(int index)
         {
@@ -168,12 +157,6 @@ namespace UnityEngine
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-
-        public Vector2 anchoredPosition
-        {
-            get => localPosition;
-            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
-        }
 
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 
