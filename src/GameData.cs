@@ -33,11 +33,12 @@ public class GameData : Singleton<GameData>
     }
 
     /// <summary>
-    /// 手工写入的数字也可读 (GetString 把存的数字作为文本返回)
+    /// 存为 int 的数字(手工写入或 SetInt)也可读: 没有文本时按 int 读
     /// </summary>
     public long GetLong(string key, long defaultValue)
     {
-        return PlayerPrefs.HasKey(key) ? long.Parse(PlayerPrefs.GetString(key)) : defaultValue;
+        string text = PlayerPrefs.GetString(key, string.Empty);
+        return text.Length > 0 ? long.Parse(text) : PlayerPrefs.HasKey(key) ? PlayerPrefs.GetInt(key) : defaultValue;
     }
 
     public void SetLong(string key, long value)

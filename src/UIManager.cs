@@ -17,7 +17,7 @@ public class UIManager : Singleton<UIManager>
         {
             GameObject go = new GameObject(layer.ToString());
             go.transform.SetParent(canvas, false);
-            go.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
+            go.AddComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
             layers.Add(go.transform);
         }
     }

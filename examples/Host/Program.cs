@@ -41,8 +41,10 @@ public static class Program
                     break;
                 case "drag":
                     int cut = arg.LastIndexOf(' ');
-                    float dx = float.Parse(arg.Substring(cut + 1), CultureInfo.InvariantCulture);
-                    Act(arg.Substring(0, cut), go => EngineHost.Drag(go, dx));
+                    if (cut < 0 || !float.TryParse(arg.Substring(cut + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out float dx))
+                        Console.WriteLine("usage: drag PATH DX");
+                    else
+                        Act(arg.Substring(0, cut), go => EngineHost.Drag(go, dx));
                     break;
                 case "show":
                     GameObject root = arg.Length == 0 ? null : EngineHost.Find(arg);

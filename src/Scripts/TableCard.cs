@@ -755,7 +755,7 @@ public class TableCard : MonoBehaviour {
 			imgFace.DOFade(fadeVal, 1f);
 			outside = false;
 		}else {
-			if(cardData.cardPos.x < Singleton<GameModel>.Instance.tableBorder) {
+			if(cardData.cardPos.x <= Singleton<GameModel>.Instance.tableBorder) {
 				return;
 			}
 			imgFace.DOFade(0.2f, 1f);

@@ -106,6 +106,18 @@ public class GuideTests
         Assert.Equal(-1, Step(game));
         Assert.Same(core, Model.curCoreCard);
 
+        // With the streak bar off the run of coins still goes on past an undone draw, and an undone play pays back.
+        int coins = SingletonManager<CoinManager>.Instance.GetCoin();
+        PlayTests.Play(game, fit);
+        game.Click(PlayTests.Supply, 1.5f);
+        coins -= Model.curUndoFee;
+        game.Click(PlayTests.Undo, 1.5f);
+        PlayTests.Play(game, PlayTests.Card(true));
+        Assert.Equal(coins + 1 + 2, SingletonManager<CoinManager>.Instance.GetCoin());
+        coins -= Model.curUndoFee;
+        game.Click(PlayTests.Undo, 1.5f);
+        Assert.Equal(coins + 1, SingletonManager<CoinManager>.Instance.GetCoin());
+
         while (PlayTests.Card(true) != null)
             PlayTests.Play(game, PlayTests.Card(true));
         Assert.Equal(-1, Step(game));
@@ -122,7 +134,7 @@ public class GuideTests
     }
 
     [Fact]
-    public void LevelThreeShowsStepThreeOverAMaskedTableWithTheStreakBar()
+    public void LevelThreeShowsStepThreeOverAMaskedTableWithTheStreakBarAndLevelFourAfterItIsNoGuide()
     {
         using GameSession game = StartGuide(3, 2);
         Assert.Equal(3, Step(game));
@@ -131,6 +143,13 @@ public class GuideTests
         Assert.True(game.Active(Game + "TopArea/LevelStreak"));
         game.Click(Guide + "TipsGroup", 0.5f);
         Assert.Equal(-1, Step(game));
+
+        game.PlayLevel();
+        game.Wait(10);
+        game.Click("Third/OverView/Bg/Body/BtnGroup/NEXT/Btn", 3);
+        StartFromMap(game, 4);
+        game.Wait(8);
+        Assert.False(game.Active(Hand));
     }
 
     [Fact]

@@ -66,6 +66,11 @@ public class PlayTests
         Assert.Equal("LEVEL 4", game.Text(Game + "TopArea/CurLv"));
         Assert.Equal(4900, Coins);
         Assert.Equal(Model.levelData.bottomNum - 1, Model.bottomList.Count);
+        TableGenerator deal = Singleton<TableGenerator>.Instance;
+        CardData[] cards = Model.levelData.cardArr;
+        Assert.Equal(3, deal.GetCardLayer(cards[0]));
+        Assert.True(deal.IsFathers(cards[0], cards[20]));
+        Assert.False(deal.IsFathers(cards[0], cards[27]));
 
         TableCard first = Card(true);
         Play(game, first);
@@ -106,6 +111,13 @@ public class PlayTests
     public void TheStockGivesItsTopCardAndTheRunOfCoinsStartsAgain()
     {
         using GameSession game = StartLevel(4);
+        CardGroup deck = CardGroup.Instance;
+        for (int swap = 0; swap < 2; swap++)
+        {
+            CardInfo deep = deck.GetCardIndexLast(deck.xGroup.Count + 1);
+            deck.ExchangeCard(deck.xGroup.Count + 1, 5, 1);
+            Assert.DoesNotContain(deep, deck.yGroup);
+        }
         Play(game, Card(true));
         Play(game, Card(true));
         Assert.Equal(4903, Coins);

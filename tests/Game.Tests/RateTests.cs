@@ -54,6 +54,7 @@ public class RateTests
         {
             Assert.Equal(0, GameData.GetInstance().GetInt("today_win_time", -1));
             Assert.False(GameData.GetInstance().GetBool("today_has_shown_rate"));
+            Assert.Equal(DailyTests.Today, GameData.GetInstance().GetInt("last_rate_day", 0));
         }
     }
 }

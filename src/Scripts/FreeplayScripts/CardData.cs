@@ -73,7 +73,7 @@ public class CardData
     public override string ToString()
     {
         string str = string.Empty;
-        str = string.Format("id:{0},cardType:{1},father:{2}", id, cardType, father);
+        str = string.Format("id:{0},cardType:{1},father:{2}", id, cardType, string.Join(",", father ?? new List<int>()));
         return str;
     }
 

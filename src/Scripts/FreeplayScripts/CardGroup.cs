@@ -253,7 +253,7 @@ public class CardGroup : Singleton<CardGroup>
                 if (info.num == roolInt)
                 {
                     cardPool.content.RemoveAt(i);
-                    i--;
+                    break;
                 }
             }
             else if (roolInt < 17)
@@ -261,7 +261,7 @@ public class CardGroup : Singleton<CardGroup>
                 if ((roolInt - 13) == info.color)
                 {
                     cardPool.content.RemoveAt(i);
-                    i--;
+                    break;
                 }
             }
             else
@@ -269,7 +269,7 @@ public class CardGroup : Singleton<CardGroup>
                 if (info.color % 2 == roolInt - 17)
                 {
                     cardPool.content.RemoveAt(i);
-                    i--;
+                    break;
                 }
             }
         }
@@ -446,6 +446,7 @@ public class CardGroup : Singleton<CardGroup>
     {
         if(xGroup.Count <= index)
         {
+            index -= xGroup.Count;
             xGroup.Add(new CardInfo(num, color));
             yGroup.RemoveAt(yGroup.Count - index - 1);
         }

@@ -240,10 +240,10 @@ public class StreakController : Singleton<StreakController>
 
     public void UndoEliminate()
     {
+        this.AddStreakCoin(false);
         if (!hasStreak)
             return;
 
-        this.AddStreakCoin(false);
         if (this.curProgress > 0)
         {
             this.curProgress--;
@@ -274,10 +274,10 @@ public class StreakController : Singleton<StreakController>
 
     public void UndoSupply()
     {
+        this.streakCount = this.coinStack.Pop();
         if (!hasStreak)
             return;
 
-        this.streakCount = this.coinStack.Pop();
         StreakData sD = this.streakStack.Peek();
         if (sD.progress[sD.streakNum - 1] != 0)
         {

@@ -98,7 +98,8 @@ public class OverController : SingletonController<OverController>
 	public void OnToMap()
 	{
 		Singleton<UIManager>.Instance.HideView(View.OverView);
-		PlayingController.GetInstance().PlayNewLevel(GlobalRunningData.lastPlayLv + 1);
+		Singleton<UIManager>.Instance.HideView(View.GameView);
+		globalDispatcher.dispatchEvent<int>(EventName.ShowMapView, Singleton<LevelManager>.Instance.GetChapter());
 	}
 	#endregion
 }

@@ -1064,7 +1064,7 @@ public class MapView : UIBase
 
         Singleton<TimeManager>.Instance.AddOnceTimer(1f, false, delegate (object[] param)
         {
-            SingletonManager<ObjectPool>.Instance.RecyleObject("Item/AddCoin", go);
+            SingletonManager<ObjectPool>.Instance.RecyleObject("Item/AddCoinBig", go);
         });
     }
 

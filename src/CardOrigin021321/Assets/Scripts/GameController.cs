@@ -93,11 +93,11 @@ public class GameController : SingletonController<GameController>
     #region Timer
     private void ResetAllTimer()
     {
-        ResetTimer(forceSupplyTimer);
-        ResetTimer(handGuideTimer);
+        ResetTimer(ref forceSupplyTimer);
+        ResetTimer(ref handGuideTimer);
     }
 
-    private void ResetTimer(Timer timer)
+    private void ResetTimer(ref Timer timer)
     {
         if (timer != null)
             timer.Dispose();
@@ -345,13 +345,12 @@ public class GameController : SingletonController<GameController>
 
         GlobalRunningData.showShopFrom = 6;
 
-        if (!UseProp("ownitem_undo", model.curUndoFee, () => model.ChangeUndoFee()))
+        if (!UseProp("ownitem_undo", model.curUndoFee, () => { GlobalRunningData.undoCost += model.curUndoFee; model.ChangeUndoFee(); }))
             return;
 
         Singleton<SoundManager>.Instance.PlaySound("S13");
         CheckGuideMask();
 
-        GlobalRunningData.undoCost += model.curUndoFee;
         GlobalRunningData.clickId = -1;
         GlobalRunningData.undoCount++;
         view.SetUndoFee(model.curUndoFee);
@@ -399,11 +398,10 @@ public class GameController : SingletonController<GameController>
 
         GlobalRunningData.showShopFrom = 7;
 
-        if (!UseProp("ownitem_wild", model.curSuperFee, null))
+        if (!UseProp("ownitem_wild", model.curSuperFee, () => GlobalRunningData.superCost += model.curSuperFee))
             return;
 
         GlobalRunningData.superCount++;
-        GlobalRunningData.superCost += model.curSuperFee;
         Singleton<SoundManager>.Instance.PlaySound("S15");
         CheckGuideMask();
 

@@ -82,6 +82,7 @@ public class GameModel : Singleton<GameModel> {
         curSuperFee = LevelManager.Instance.curLvConfig.wildCoin;
 
         CARD_EXCHANGE_RATE = lvData.bottomRate;
+        btExchangeRate = CARD_EXCHANGE_RATE;
         CARD_EXCHANGE_ADD = lvData.bottomAdd;
         CARD_EXCHANGE_MAX = lvData.bottomMax;
         tableBorder = MAX_AREA_WIDTH * 0.5f;
@@ -483,7 +484,7 @@ public class GameModel : Singleton<GameModel> {
             if (value >= index) {
                 value = value + 1;
             }
-            ModifyAddbottomStack(index);
+            ModefyAddbottomStackByInsert(index);
             addBottomList.Push(value);
         }
     }

@@ -23,6 +23,7 @@ public class RateController : SingletonController<RateController>
         {
             gd.SetInt("today_win_time", 0);
             gd.SetBool("today_has_shown_rate", false);
+            gd.SetInt("last_rate_day", today);
         }
     }
 

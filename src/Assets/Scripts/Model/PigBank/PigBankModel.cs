@@ -55,11 +55,11 @@ public class PigBankModel : Singleton<PigBankModel>
 
 	private bool CheckNeedAutoShow(float oldp, float newp)
 	{
-		if (oldp < 0.5f && newp >= 0.5f)
+		if (oldp < 0.5f && newp >= 0.5f && newp < 0.8f)
 		{
 			GlobalRunningData.piggyShowFrom = (int)PiggyShowFrom.HALF;
 			return true;
-		} else if (oldp < 0.8f && newp >= 0.8f)
+		} else if (oldp < 0.8f && newp >= 0.8f && newp < 1f)
 		{
 			GlobalRunningData.piggyShowFrom = (int)PiggyShowFrom.EIGHT;
 			return true;

@@ -205,7 +205,7 @@ public class TableGenerator : Singleton<TableGenerator>
         {
             for (int i = 0; i < cd.father.Count; i++)
             {
-                hasFather = hasFather || IsFathers(cardDic[cd.father[i]].cardData, fcd);
+                hasFather = hasFather || cd.father[i] == fcd.id || IsFathers(cardDic[cd.father[i]].cardData, fcd);
                 if (hasFather)
                 {
                     return true;
@@ -225,7 +225,7 @@ public class TableGenerator : Singleton<TableGenerator>
         var layer = 1;
         for (int i = 0; i < cd.father.Count; i++)
         {
-            layer += GetCardLayer(cardDic[cd.father[i]].cardData);
+            layer = Math.Max(layer, GetCardLayer(cardDic[cd.father[i]].cardData) + 1);
         }
         return layer;
     }

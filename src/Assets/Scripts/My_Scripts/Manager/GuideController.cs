@@ -77,6 +77,7 @@ public class GuideController : SingletonController<GuideController>
     {
         if (!specialList.Contains(lv))
         {
+            isGuide = false;
             return false;
         }
         int tmp = GameData.GetInstance().GetInt(UNLOCK_GUIDE_LV, 0);
