@@ -58,9 +58,9 @@ namespace UnityEngine
             {
                 return;
             }
-            bool was = activeInHierarchy;
+            bool wasActive = activeInHierarchy;
             active = value;
-            EngineHost.HierarchyActiveChanged(this, was);
+            EngineHost.HierarchyActiveChanged(this, wasActive);
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));

@@ -171,7 +171,7 @@ namespace UnityEngine
         }
     }
 
-    // design.md section 3: one object a line, two spaces a level, "Name: Component Component", '~' inactive, '#' comment.
+    // The prefab format: one object a line, two spaces a level, "Name: Component Component", '~' inactive, '#' comment.
     internal static class PrefabReader
     {
         private static Dictionary<string, Type> componentTypes;

@@ -65,12 +65,12 @@ namespace UnityEngine
             set => localRot = Quaternion.Euler(value);
         }
 
-        public void SetParent(Transform p) => SetParent(p, true);
+        public void SetParent(Transform parent) => SetParent(parent, true);
 
         // worldPositionStays: keep world position, rotation and lossy scale; else keep the local values.
-        public void SetParent(Transform p, bool worldPositionStays)
+        public void SetParent(Transform parent, bool worldPositionStays)
         {
-            if (ReferenceEquals(p, parentTransform))
+            if (ReferenceEquals(parent, parentTransform))
             {
                 return;
             }
@@ -85,8 +85,8 @@ namespace UnityEngine
             {
                 parentTransform.children.Remove(this);
             }
-            parentTransform = p;
-            if (p is null)
+            parentTransform = parent;
+            if (parent is null)
             {
                 if (go.inScene)
                 {
@@ -95,13 +95,13 @@ namespace UnityEngine
             }
             else
             {
-                p.children.Add(this);
+                parent.children.Add(this);
             }
             if (worldPositionStays)
             {
                 position = worldPos;
                 rotation = worldRot;
-                localScl = p is null ? worldScale : Vector3.Div(worldScale, p.lossyScale);
+                localScl = parent is null ? worldScale : Vector3.Div(worldScale, parent.lossyScale);
             }
             EngineHost.HierarchyActiveChanged(go, wasActive);
         }

@@ -181,7 +181,7 @@ public class GuideTests
         for (int i = 0; i < 5; i++)
             Singleton<StreakController>.Instance.ElimateCard(true);
         game.Wait(3);
-        Assert.Equal(4, Step(game));
+        Assert.Equal(GuideType.GuideDoubleAward, Step(game));
         Assert.Equal(stock, Model.bottomList.Count);
         game.Click(Guide + "TipsGroup", 3);
         Assert.Equal(-1, Step(game));
