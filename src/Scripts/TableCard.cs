@@ -136,12 +136,12 @@ public class TableCard : MonoBehaviour {
 			SetInfo(Singleton<CardGroup>.Instance.GetRandomCard());
 			objShadow.SetActive(false);
 		} else if(cardType == CardType.SUPER) {
-			SetImageFace("Sprites/Card/super");
+			SetImageFace(ResourceDef.CARD_FACE_SUPER);
 		}else {
 			inTable = true;
 			objShadow.SetActive(true);
 
-			SetImageFace("Sprites/Card/back");
+			SetImageFace(ResourceDef.CARD_FACE_BACK);
 			
 			curFather.Clear();
 			for(int i = 0; i < cardData.father.Count; i++) {
@@ -157,7 +157,7 @@ public class TableCard : MonoBehaviour {
 			CheckTrigger();
 
 			if(cardType == CardType.BONUS) {
-				SetImageFace("Sprites/Card/bonus");
+				SetImageFace(ResourceDef.CARD_FACE_BONUS);
 				txtBonus.text = "+" + cardData.bonusNum;
 				txtMask.text = txtBonus.text;
 				objBonus.SetActive(true);
@@ -180,13 +180,13 @@ public class TableCard : MonoBehaviour {
 						objOutLine.SetActive(true);
 						objUp.SetActive(cardData.changeType);
 						objDown.SetActive(!cardData.changeType);
-						SetImageFace("Sprites/Card/" + GetSpritePath());
+						SetImageFace(ResourceDef.RES_CARD_PATH + GetSpritePath());
 
 					} 
 				}else {
 					SetInfo(Singleton<TableGenerator>.Instance.tableDict[cardData.id]);
 					if(cardData.positive) {
-						SetImageFace("Sprites/Card/" + GetSpritePath());
+						SetImageFace(ResourceDef.RES_CARD_PATH + GetSpritePath());
 					}
 				}
 
@@ -253,7 +253,7 @@ public class TableCard : MonoBehaviour {
 		hasShown = true;
 		GlobalRunningData.tweenManager.TweenSupplyCard(cardObj.transform, () => {
 			if(cardType != CardType.SUPER) {
-				SetImageFace("Sprites/Card/" + GetSpritePath());
+				SetImageFace(ResourceDef.RES_CARD_PATH + GetSpritePath());
 			}
 		}, () => {
 			cardObj.SetActive(false);
@@ -267,7 +267,7 @@ public class TableCard : MonoBehaviour {
 		GlobalRunningData.isUndoAni = true;
 		GlobalRunningData.tweenManager.TweenUndoSupplyCard(cardObj.transform, () => {
 			if(cardType == CardType.BOTTOM) {
-				SetImageFace("Sprites/Card/back");
+				SetImageFace(ResourceDef.CARD_FACE_BACK);
 			}
 		}, () => {
 			GlobalRunningData.isUndoAni = false;
@@ -317,9 +317,9 @@ public class TableCard : MonoBehaviour {
 	
 	private void SetBottomImage() {
 		if(cardType == CardType.SUPER) {
-			SetImageFace("Sprites/Card/super");
+			SetImageFace(ResourceDef.CARD_FACE_SUPER);
 		}else {
-			SetImageFace("Sprites/Card/back");
+			SetImageFace(ResourceDef.CARD_FACE_BACK);
 		}
 	}
 
@@ -328,7 +328,7 @@ public class TableCard : MonoBehaviour {
 			return;
 		}
 		if(cardType == CardType.SUPER) {
-			SetImageFace("Sprites/Card/super");
+			SetImageFace(ResourceDef.CARD_FACE_SUPER);
 			return;
 		} 
 		if(isPositive) {
@@ -341,7 +341,7 @@ public class TableCard : MonoBehaviour {
 				DoFilp();
 			}
 		}else {
-			SetImageFace("Sprites/Card/back");
+			SetImageFace(ResourceDef.CARD_FACE_BACK);
 		}
 	}
 	
@@ -368,7 +368,7 @@ public class TableCard : MonoBehaviour {
 				BombTimerDispose();
 			}
 			txtBomb.text = curBomb.ToString();
-			SetImageFace(back ? "Sprites/Card/back" : "Sprites/Card/" + GetSpritePath());
+			SetImageFace(back ? ResourceDef.CARD_FACE_BACK : ResourceDef.RES_CARD_PATH + GetSpritePath());
 
 			cardObj.transform.DORotate(new Vector3(0, 0, cardData.cardRot), 0.2f, RotateMode.Fast);
 		});
@@ -473,7 +473,7 @@ public class TableCard : MonoBehaviour {
 			GlobalRunningData.inCardMove--;
 			cardObj.SetActive(false);
 			objShadow.SetActive(true);
-			EventSingleton<GameController>.Instance.OnEniminateMoveOver("Sprites/Card/" + GetSpritePath());
+			EventSingleton<GameController>.Instance.OnEniminateMoveOver(ResourceDef.RES_CARD_PATH + GetSpritePath());
 		});
 		
 	}
@@ -518,7 +518,7 @@ public class TableCard : MonoBehaviour {
 				GlobalRunningData.inCardMove--;
 				cardObj.SetActive(false);
 				objShadow.SetActive(true);
-				EventSingleton<GameController>.Instance.OnEniminateMoveOver("Sprites/Card/" + GetSpritePath());
+				EventSingleton<GameController>.Instance.OnEniminateMoveOver(ResourceDef.RES_CARD_PATH + GetSpritePath());
 			});
 		}
 		canvas.sortingOrder = 100 + viewOrder;
@@ -648,7 +648,7 @@ public class TableCard : MonoBehaviour {
 			return;
 		}
 		if(isPositive) {
-			SetImageFace("Sprites/Card/" + GetSpritePath());
+			SetImageFace(ResourceDef.RES_CARD_PATH + GetSpritePath());
 		}
 	}
 
@@ -853,7 +853,7 @@ public class TableCard : MonoBehaviour {
 			return;
 		}
 		Singleton<TimeManager>.Instance.AddOnceTimer(delay, false, args => {
-			SetImageFace("Sprites/Card/back");
+			SetImageFace(ResourceDef.CARD_FACE_BACK);
 		});
 	}
 

@@ -25,7 +25,7 @@ public class LockBody : MonoBehaviour
 
     public void Init(int data)
     {
-        imgImage.sprite = ResourceManager.LoadSprite("Sprites/Lock/" + data, true);
+        imgImage.sprite = ResourceManager.LoadSprite(ResourceDef.RES_SPRITE_LOCK_PATH + data, true);
         animator.enabled = false;
     }
 

@@ -27,7 +27,7 @@ public class StreakData
         this.bonusType = bt;
         this.streakNum = 4 + (int)this.bonusType;
         this.progress = new int[6];
-        if ((int)this.bonusType == 0)
+        if (this.bonusType == StreakBonusType.Coin)
         {
             this.bonusNum = 100;
         }

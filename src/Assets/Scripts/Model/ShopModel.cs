@@ -37,14 +37,14 @@ public class ShopModel : Singleton<ShopModel>
 #if UNITY_IOS
         platform = "ios";
 #endif
-        var homeSheetName = string.Format("{0}_{1}_home", "shop_config", platform);
+        var homeSheetName = string.Format("{0}_{1}_home", ResourceDef.CONFIG_SHOP_NAME, platform);
         JSONArray homeJsonArray = ResourceManager.LoadSheet(homeSheetName);
         for (var i = 0; i < homeJsonArray.Count; i++)
         {
             homeDataList.Add(NewShopData(homeJsonArray[i]));
             homeIapIdList.Add(homeJsonArray[i]["iap_id"]);
         }
-        var moreSheetName = string.Format("{0}_{1}_more", "shop_config", platform);
+        var moreSheetName = string.Format("{0}_{1}_more", ResourceDef.CONFIG_SHOP_NAME, platform);
         JSONArray moreJsonArray = ResourceManager.LoadSheet(moreSheetName);
         for (var i = 0; i < moreJsonArray.Count; i++)
         {
@@ -54,13 +54,13 @@ public class ShopModel : Singleton<ShopModel>
             shopDic.Add(shopData.iapId, shopData);
             shopTypeDic.Add(shopData.iapId, (ProductType) shopData.consumeType);
         }
-        var otherSheetName = string.Format("{0}_{1}_other", "shop_config", platform);
+        var otherSheetName = string.Format("{0}_{1}_other", ResourceDef.CONFIG_SHOP_NAME, platform);
         JSONArray otherJsonArray = ResourceManager.LoadSheet(otherSheetName);
         giftBoxData = NewShopData(otherJsonArray[0]);
         otherIapIdList.Add(giftBoxData.iapId);
         shopDic.Add(giftBoxData.iapId, giftBoxData);
         shopTypeDic.Add(giftBoxData.iapId, (ProductType) giftBoxData.consumeType);
-        var piggySheetName = string.Format("{0}_{1}_piggy", "shop_config", platform);
+        var piggySheetName = string.Format("{0}_{1}_piggy", ResourceDef.CONFIG_SHOP_NAME, platform);
         JSONArray piggyJsonArray = ResourceManager.LoadSheet(piggySheetName);
         for (var i = 0; i < piggyJsonArray.Count; i++)
         {

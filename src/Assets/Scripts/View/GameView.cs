@@ -128,7 +128,7 @@ public class GameView : UIBase
         {
             this.controller.OnClickEndGame();
         };
-        UITrigger.Get(this.btnEndGame, true).Sound = "H1";
+        UITrigger.Get(this.btnEndGame, true).Sound = SoundName.H1;
         UITrigger.Get(this.btnAddFive, false).onClick = new UITrigger.VoidDelegate(this.OnClickBtnAddFive);
         this.maskImg = this.Root.FindChild("Mask/Image");
         float width = this.Root.GetComponent<RectTransform>().rect.width;
@@ -393,7 +393,7 @@ public class GameView : UIBase
         this.btnEndGame.SetActive(show);
         if (show)
         {
-            Singleton<SoundManager>.Instance.PlaySound("H2");
+            Singleton<SoundManager>.Instance.PlaySound(SoundName.H2);
             this.objFiveCoin.SetActive(true);
             this.SetSupplyFee(model.curSupplyFee);
         }
@@ -709,10 +709,10 @@ public class GameView : UIBase
     {
         if (this.model.curCoreCard.GetCardType() == CardType.SUPER)
         {
-            this.RefreshCoreCard("Sprites/Card/super");
+            this.RefreshCoreCard(ResourceDef.CARD_FACE_SUPER);
             return;
         }
-        this.RefreshCoreCard("Sprites/Card/" + this.model.curCoreCard.GetSpritePath());
+        this.RefreshCoreCard(ResourceDef.RES_CARD_PATH + this.model.curCoreCard.GetSpritePath());
     }
 
     public void RefreshCoreCard(string path)
@@ -728,7 +728,7 @@ public class GameView : UIBase
         initView.InitParent(this.objBonusGroup.transform);
         initView.InitSizeDelta();
         animator1 = initView.GetComponent<Animator>();
-        if ((int)sD.bonusType == 0)
+        if (sD.bonusType == StreakBonusType.Coin)
         {
             wildTrans = initView.FindChild("Coin5").transform;
         } else
@@ -931,7 +931,7 @@ public class GameView : UIBase
         {
             objFiveCoin.SetActive(true);
             SetSupplyFee(model.curSupplyFee);
-            Singleton<SoundManager>.Instance.PlaySound("H2");
+            Singleton<SoundManager>.Instance.PlaySound(SoundName.H2);
         }
     }
 
@@ -1104,7 +1104,7 @@ public class GameView : UIBase
                 transWild.DOLocalMoveY(0f, 0.3f).SetDelay(0.2f).OnComplete(delegate ()
                 {
                     model.curCoreCard.SetSuper();
-                    RefreshCoreCard("Sprites/Card/super");
+                    RefreshCoreCard(ResourceDef.CARD_FACE_SUPER);
                     transWild.gameObject.SetActive(false);
                     wildAnimator.Play("idle");
                     transWild.transform.localPosition = new Vector3(195.3f, 36.4f, 0);

@@ -226,7 +226,7 @@ public class MapView : UIBase
         prefabMapItemArr = new GameObject[3];                       //3中地图item
         for (int i = 0; i < prefabMapItemArr.Length; i++)
         {
-            prefabMapItemArr[i] = ResourceManager.LoadPrefab("Prefab/" + MAP_PREFAB_PATH + i, false);
+            prefabMapItemArr[i] = ResourceManager.LoadPrefab(ResourceDef.RES_PREFAB_PATH + MAP_PREFAB_PATH + i, false);
         }
 
         scroll = ExtendFun.GetChildComponent<ScrollRect>(Root, "CoreArea/Scroll View");
@@ -620,7 +620,7 @@ public class MapView : UIBase
         int curChapter = Singleton<LevelManager>.Instance.GetChapter();
         int curPart = Singleton<LevelManager>.Instance.GetPart(chapter, lv);
 
-        imgBg.sprite = ResourceManager.LoadSprite(string.Format("{0}Bg{1}_{2}", "Sprites/BackGrounds/", curChapter, curPart), true);
+        imgBg.sprite = ResourceManager.LoadSprite(string.Format("{0}Bg{1}_{2}", ResourceDef.RES_BACKGROUND_PATH, curChapter, curPart), true);
         txtTxtLevel.text = toPlayLv.ToString();
         SetCostText(SingletonManager<ConfigManager>.Instance.GetLvCost(lv));
 
@@ -630,7 +630,7 @@ public class MapView : UIBase
             toPlayStarsArr[i].SetActive(i < starNum);
         }
 
-        Singleton<SoundManager>.Instance.PlaySound("H2");
+        Singleton<SoundManager>.Instance.PlaySound(SoundName.H2);
     }
 
     private void SetChooseLv(int lv)
@@ -750,7 +750,7 @@ public class MapView : UIBase
     // 关闭选关
     void OnClickBtnClose(GameObject obj)
     {
-        Singleton<SoundManager>.Instance.PlaySound("H3");
+        Singleton<SoundManager>.Instance.PlaySound(SoundName.H3);
         objToPlayLevel.SetActive(false);
     }
 
@@ -771,7 +771,7 @@ public class MapView : UIBase
 
         curCost = SingletonManager<ConfigManager>.Instance.GetLvCost(toPlayLv);
 
-        GlobalRunningData.showShopFrom = 4;
+        GlobalRunningData.showShopFrom = (int)ShopShowFrom.LevelFail;
         if (!SingletonManager<CoinManager>.Instance.CostCoin(curCost, View.MapView)) return;
         StaticsUploader.Upload103("tripeaks_gold_use", "1", curCost.ToString(), toPlayLv.ToString());
         StaticsUploader.Upload103("tripeaks_game_open", string.Empty, "1", toPlayLv.ToString());
@@ -1007,12 +1007,12 @@ public class MapView : UIBase
         if (curIsLocked)
         {
             GlobalRunningData.curBgBlur = true;
-            return ResourceManager.LoadSprite(string.Format("{0}Bg{1}_{2}", "Sprites/BackGrounds/Blur/", chapterIndex, backIndex), true);
+            return ResourceManager.LoadSprite(string.Format("{0}Bg{1}_{2}", ResourceDef.RES_BACKGROUND_BLUR_PATH, chapterIndex, backIndex), true);
         }
         else
         {
             GlobalRunningData.curBgBlur = false;
-            return ResourceManager.LoadSprite(string.Format("{0}Bg{1}_{2}", "Sprites/BackGrounds/", chapterIndex, backIndex), true);
+            return ResourceManager.LoadSprite(string.Format("{0}Bg{1}_{2}", ResourceDef.RES_BACKGROUND_PATH, chapterIndex, backIndex), true);
         }
     }
 

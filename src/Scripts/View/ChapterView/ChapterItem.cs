@@ -79,7 +79,7 @@ public class ChapterItem : MonoBehaviour, IPointerDownHandler, IPointerClickHand
 
         chapterIndex = index + 1;
 
-        imgBG.sprite = ResourceManager.LoadSprite("Sprites/Chapter/" + chapterIndex, true);
+        imgBG.sprite = ResourceManager.LoadSprite(ResourceDef.RES_SPRITE_CHAPTER_PATH + chapterIndex, true);
 
         int curChapterCount;
         int startLvl = Singleton<LevelManager>.Instance.GetStartLevel(chapterIndex, out curChapterCount);

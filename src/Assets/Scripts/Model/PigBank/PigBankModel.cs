@@ -33,7 +33,7 @@ public class PigBankModel : Singleton<PigBankModel>
 	public override void Initialize()
 	{
 		starBankDatas = new List<StarBankData>();
-		var jsonArray = ResourceManager.LoadSheet(string.Format("{0}_{1}", "star_config", "star_bank"));
+		var jsonArray = ResourceManager.LoadSheet(string.Format("{0}_{1}", ResourceDef.STAR_BANK_CONFIG_FILE_PATH, "star_bank"));
 		for (int i = 0; i < jsonArray.Count; i++)
 		{
 			var node = jsonArray[i];

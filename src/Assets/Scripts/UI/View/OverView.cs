@@ -266,7 +266,7 @@ public class OverView : UIBase
 		}
 		else
 		{
-			Singleton<SoundManager>.Instance.PlaySound("H3");
+			Singleton<SoundManager>.Instance.PlaySound(SoundName.H3);
 
 			lastVideoTime = GameData.GetInstance().GetLong("last_video_time", 0);
 			if (lastVideoTime > TimeUtils.GetNowTimeStamp()) lastVideoTime = 0;

@@ -48,20 +48,20 @@ public class ShopPack : ShopItemBase
         imgTag.gameObject.SetActive(data.tag != 0);
         if (data.tag != 0)
         {
-            imgTag.sprite = ResourceManager.LoadSprite(string.Format("{0}{1}{2}", "Sprites/Shop/",
+            imgTag.sprite = ResourceManager.LoadSprite(string.Format("{0}{1}{2}", ResourceDef.SPRITE_SHOP_PATH,
                 "Tag", data.tag));
         }
         txtPrice.text = string.Format("{0:N2}", data.price);
         var btnStr = string.Equals(data.packName, "Starter Pack") ? "btn0" : "btn1";
         objBtnBuy.GetComponent<Image>().sprite = ResourceManager.LoadSprite(string.Format("{0}{1}",
-            "Sprites/Shop/",
+            ResourceDef.SPRITE_SHOP_PATH,
             btnStr));
         txtCoins.text = SingletonManager<CoinManager>.Instance.GetFormatCoin(data.coins);
         txtNumWild.text = string.Format("x{0}", data.wild);
         txtNumUndo.text = string.Format("x{0}", data.undo);
         txtNumFreePlay.text = string.Format("x{0}", data.freePlay);
         txtNumAddFive.text = string.Format("x{0}", data.addFive);
-        imgBg.sprite = ResourceManager.LoadSprite(string.Format("{0}{1}", "Sprites/Shop/", data.packName));
+        imgBg.sprite = ResourceManager.LoadSprite(string.Format("{0}{1}", ResourceDef.SPRITE_SHOP_PATH, data.packName));
         var propColor = string.Equals(data.packName, "Starter Pack") ? Singleton<ShopModel>.Instance.goldBgColor : Singleton<ShopModel>.Instance.blueBgColor;
         for (var i = 0; i < propBg.Length; i++)
         {

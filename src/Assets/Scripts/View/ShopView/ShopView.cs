@@ -68,7 +68,7 @@ public class ShopView : UIBase
         moreItemList = new List<ShopItemBase>();
         for (var i = 0; i < model.homeDataList.Count; i++)
         {
-            var path = model.homeDataList[i].shopType == 0 ? "Item/Pack" : "Item/HPack";
+            var path = model.homeDataList[i].shopType == 0 ? ResourceDef.SHOP_ITEM_PACK : ResourceDef.SHOP_ITEM_HPACK;
             var obj = SingletonManager<ObjectPool>.Instance.GetObject(path);
             var parent = model.homeDataList[i].shopType == 0 ? objBodyPacks : objBodyHPacks;
             ExtendFun.InitParent(obj, parent);
@@ -78,7 +78,7 @@ public class ShopView : UIBase
         }
         for (var i = 0; i < model.moreDataList.Count; i++)
         {
-            var path = model.moreDataList[i].shopType == 0 ? "Item/Pack" : "Item/HPack";
+            var path = model.moreDataList[i].shopType == 0 ? ResourceDef.SHOP_ITEM_PACK : ResourceDef.SHOP_ITEM_HPACK;
             var obj = SingletonManager<ObjectPool>.Instance.GetObject(path);
             var parent = model.moreDataList[i].shopType == 0 ? objMorePacks : objMoreHPacks;
             ExtendFun.InitParent(obj, parent);
@@ -113,7 +113,7 @@ public class ShopView : UIBase
         objPayFail.SetActive(false);
         objPaySuccess.SetActive(false);
         imgBg.color = alphaColor;
-        spriteStr = GlobalRunningData.curBgBlur ? "Sprites/BackGrounds/Blur/" : "Sprites/BackGrounds/";
+        spriteStr = GlobalRunningData.curBgBlur ? ResourceDef.RES_BACKGROUND_BLUR_PATH : ResourceDef.RES_BACKGROUND_PATH;
         imgBg.sprite = ResourceManager.LoadSprite(string.Format("{0}{1}",
             spriteStr,
             GlobalRunningData.curBgStr));
@@ -151,7 +151,7 @@ public class ShopView : UIBase
 
     private void HideSelf()
     {
-        Singleton<SoundManager>.Instance.PlaySound("H3");
+        Singleton<SoundManager>.Instance.PlaySound(SoundName.H3);
         Singleton<UIManager>.Instance.HideView(View.ShopView);
         Singleton<UIManager>.Instance.DoShow(bgView, true);
     }

@@ -18,7 +18,7 @@ public class MapModel : Singleton<MapModel>
             mapPosX[i] = new int[16];
             mapPosY[i] = new int[16];
         }
-        JSONArray table = ResourceManager.LoadSheet("mappos_Sheet1");
+        JSONArray table = ResourceManager.LoadSheet(ResourceDef.MAP_POS_CONFIG);
         for (int i = 0; i < table.Count; i++)
         {
             mapPosX[0][i] = table[i]["x1"];

@@ -46,11 +46,11 @@ public class MapItem : MonoBehaviour
         imgTail.gameObject.SetActive(isTail);
         if (!isLocked)
         {
-            imgHead.sprite = ResourceManager.LoadSprite("Sprites/" + "Map/" + string.Format("H{0}_{1}", chapter, part), true);
+            imgHead.sprite = ResourceManager.LoadSprite(ResourceDef.RES_SPRITE_PATH + "Map/" + string.Format("H{0}_{1}", chapter, part), true);
         }
         if (isTail)
         {
-            imgTail.sprite = ResourceManager.LoadSprite("Sprites/" + "Map/" + string.Format("H{0}_{1}", chapter + 1, 0), true);
+            imgTail.sprite = ResourceManager.LoadSprite(ResourceDef.RES_SPRITE_PATH + "Map/" + string.Format("H{0}_{1}", chapter + 1, 0), true);
         }
         imgHead.transform.localScale = isHead ? Vector3.one : 0.67f * Vector3.one;
         imgTail.transform.localScale = isTail ? Vector3.one : 0.67f * Vector3.one;

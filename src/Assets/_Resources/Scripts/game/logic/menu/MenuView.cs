@@ -105,7 +105,7 @@ public class MenuView : UIBase {
     }
 
     private void ResetView() {
-        Singleton<SoundManager>.Instance.PlaySound("H2");
+        Singleton<SoundManager>.Instance.PlaySound(SoundName.H2);
         animator.enabled = true;
 
         SetSettingConfig(soundTxt, objBtnSound.GetComponent<Image>(), Singleton<SoundManager>.Instance.GetSoundSwitch());
@@ -182,7 +182,7 @@ public class MenuView : UIBase {
     }
 
     private void OnClickClose(GameObject obj) {
-        Singleton<SoundManager>.Instance.PlaySound("H3");
+        Singleton<SoundManager>.Instance.PlaySound(SoundName.H3);
         Singleton<UIManager>.Instance.HideView(View.MenuView);
     }
 

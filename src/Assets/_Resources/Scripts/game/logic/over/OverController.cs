@@ -74,7 +74,7 @@ public class OverController : SingletonController<OverController> {
             return;
         }
 
-        GlobalRunningData.showShopFrom = 4;
+        GlobalRunningData.showShopFrom = (int)ShopShowFrom.LevelFail;
         if (!SingletonManager<CoinManager>.Instance.CostCoin(replayCost, View.GameView)) {
             return;
         }
