@@ -22,13 +22,11 @@ public class ResourceManager
         return File.Exists(RES_DIR + path);
     }
 
-    public static UnityEngine.Object LoadResource(String path, bool caching, int? resType = 0) {
-        int type = resType ?? 0;
-
+    public static UnityEngine.Object LoadResource(String path, bool caching, int resType = 0) {
         UnityEngine.Object ret = null;
         sLoadedResources.TryGetValue(path, out ret);
         if (ret == null) {
-            switch (type) {
+            switch (resType) {
                 case TYPE_SPRITE:
                     ret = Resources.Load<Sprite>(path);
                     break;
@@ -109,7 +107,7 @@ public class ResourceManager
         JSONArray files = LoadSheet(spreadSheetId);
         string[] ret = new string[files.Count];
         for (int i = 0; i < ret.Length; i++) {
-            ret[i] = (string)files[i];
+            ret[i] = files[i];
         }
         return ret;
     }

@@ -222,7 +222,7 @@ public class TweenManager : MonoBehaviour
 
         Singleton<TimeManager>.Instance.AddOnceTimer(0.02f * order, false, (x) => {
             StartCoroutine(HarvestCoinMove(obj, target, flyTime, callback));
-        }, new object[0]);
+        });
     }
     IEnumerator HarvestCoinMove(GameObject startObj, GameObject desObj, float time, CallBack callback) {
         float curTime = 0;

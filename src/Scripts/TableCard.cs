@@ -641,7 +641,7 @@ public class TableCard : MonoBehaviour {
 		}
 		
 		bool changeOne = !(cardData.changeType ^ isTake);
-		int addNum = changeOne ? 1 : - 1;
+		int addNum = changeOne ? 1 : -1;
 		curNum = (13 + (curNum + addNum)) % 13;
 		
 		if(inFlip) {
@@ -731,8 +731,7 @@ public class TableCard : MonoBehaviour {
 	}
 
 	private void CheckTrigger() {
-		bool enable = !HasFather() && !isLocked && !outside;
-		trigger.enabled = enable;
+		trigger.enabled = !HasFather() && !isLocked && !outside;
 	}
 
 	public void CheckTableBorder() {
@@ -835,7 +834,7 @@ public class TableCard : MonoBehaviour {
 			y = 1500f;
 		}else {
 			float sub = Mathf.Pow(curX, 2) + Mathf.Pow(dirY, 2);
-			float param = Mathf.Sqrt(2e+06f / sub);
+			float param = Mathf.Sqrt(2000000f / sub);
 			x = tableX + curX * param;
 			y = dirY * param;
 		}
@@ -847,8 +846,8 @@ public class TableCard : MonoBehaviour {
 		float flyTime = UnityEngine.Random.Range(1f, 3f);
 		float delay = flyTime * 2f / 15f;
 		Debug.Log(">>>FLYTIME:" + flyTime);
-		base.transform.DOLocalMove(new Vector3(x, y, 0), flyTime);
-		base.transform.DOLocalRotate(rotDir, flyTime, RotateMode.FastBeyond360);
+		transform.DOLocalMove(new Vector3(x, y, 0), flyTime);
+		transform.DOLocalRotate(rotDir, flyTime, RotateMode.FastBeyond360);
 		if(cardData.cardType == CardType.BONUS) {
 			return;
 		}

@@ -123,7 +123,7 @@ public class GameController : SingletonController<GameController>
     {
         Init();//局数据初始化
         Debug.Log(">>>当前关卡：" + lv);
-        GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GAProgressionStatus.Start, lv.ToString());
+        GameAnalytics.NewProgressionEvent(GAProgressionStatus.Start, lv.ToString());
         model.startLvTime = TimeUtils.GetNowTimeStamp();
 
         GlobalRunningData.lastPlayLv = lv;

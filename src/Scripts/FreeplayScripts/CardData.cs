@@ -72,9 +72,7 @@ public class CardData
 
     public override string ToString()
     {
-        string str = string.Empty;
-        str = string.Format("id:{0},cardType:{1},father:{2}", id, cardType, string.Join(",", father ?? new List<int>()));
-        return str;
+        return string.Format("id:{0},cardType:{1},father:{2}", id, cardType, string.Join(",", father ?? new List<int>()));
     }
 
     public List<int> GetListFromStr(string str)

@@ -31,8 +31,7 @@ public class LevelData : ScriptableObject
             return;
         }
 
-        int len = dataList.Count;
-        cardNum = len;
+        cardNum = dataList.Count;
         cardArr = new CardData[cardNum];
         for (int i = 0; i < cardNum; i++)
         {

@@ -38,7 +38,7 @@ public class LockBody : MonoBehaviour
         objBody.transform.DOLocalMoveY(objBody.transform.localPosition.y - 315f, 1).OnComplete(() =>
         {
             GlobalRunningData.isLockAni = false;
-        }); ;
+        });
         Singleton<SoundManager>.Instance.PlaySound("U1");
     }
 

@@ -38,7 +38,7 @@ public class LockItem : MonoBehaviour
         }
 
         ExtendFun.SetLocalPosY(this.objHead, this.itemList[0].posY + 87);
-        ExtendFun.SetLocalPosY(this.objTail, ExtendFun.GetLast(this.itemList).posY + (-67));
+        ExtendFun.SetLocalPosY(this.objTail, ExtendFun.GetLast(this.itemList).posY - 67);
     }
 
     public int GetPosY(int index, int midY, int mid)
@@ -68,7 +68,7 @@ public class LockItem : MonoBehaviour
         }
 
         this.MoveHeadTail(this.objHead, this.itemList[0].posY + 87);
-        this.MoveHeadTail(this.objTail, ExtendFun.GetLast(this.itemList).posY + (-67));
+        this.MoveHeadTail(this.objTail, ExtendFun.GetLast(this.itemList).posY - 67);
 
         return false;
     }

@@ -8,9 +8,9 @@ public class BonusData
 {
     public StreakBonusType bonusType;
     public int bonusNum;
-    public BonusData(int _bonusType, int _bonusNum)
+    public BonusData(StreakBonusType _bonusType, int _bonusNum)
     {
-        this.bonusType = (StreakBonusType)_bonusType;
+        this.bonusType = _bonusType;
         this.bonusNum = _bonusNum;
     }
 }
@@ -144,8 +144,7 @@ public class StreakController : Singleton<StreakController>
             sbt = (StreakBonusType)streakCircle[this.curIndex % this.streakCircle.Length];
         }
 
-        StreakData sd = new StreakData(sbt);
-        this.curStreakData = sd;
+        this.curStreakData = new StreakData(sbt);
         this.curProgress = 0;
         this.streakSupply = 0;
         this.curProgressArr = null;
@@ -210,7 +209,7 @@ public class StreakController : Singleton<StreakController>
     {
         EventSingleton<GameController>.Instance.GetStreakBonus(this.curStreakData, this.curStreakData.bonusNum, needDouble);
         this.streakStack.Push(this.curStreakData);
-        this.bonusStack.Push(new BonusData((int)this.curStreakData.bonusType, finBonusNum));
+        this.bonusStack.Push(new BonusData(this.curStreakData.bonusType, finBonusNum));
         this.curIndex++;
         this.GenerateStreak();
         

@@ -20,7 +20,7 @@ public class OverController : SingletonController<OverController>
 		gd = GameData.GetInstance();
 
 		//外部消息
-		globalDispatcher.addEventListener<int>(EventName.ClickOverBtn, new CallBack<int>(OnClickOverBtn));
+		globalDispatcher.addEventListener<int>(EventName.ClickOverBtn, OnClickOverBtn);
 	}
 
 	public void OnClickOverBtn(int type){

@@ -8,9 +8,9 @@ public class PigBankController : SingletonController<PigBankController>
 	public override void Initialize()
 	{
 		base.Initialize();
-		globalDispatcher.addEventListener<int>(EventName.AddPigStar, new CallBack<int>(OnAddPigStar));
-		globalDispatcher.addEventListener<int>(EventName.BuyPiggyResult, new CallBack<int>(OnBuyResult));
-		globalDispatcher.addEventListener<int>(EventName.ShowPiggyView, new CallBack<int>(OnShowPiggyView));
+		globalDispatcher.addEventListener<int>(EventName.AddPigStar, OnAddPigStar);
+		globalDispatcher.addEventListener<int>(EventName.BuyPiggyResult, OnBuyResult);
+		globalDispatcher.addEventListener<int>(EventName.ShowPiggyView, OnShowPiggyView);
 		gd = GameData.GetInstance();
 		model = PigBankModel.GetInstance();
 		model.Initialize();

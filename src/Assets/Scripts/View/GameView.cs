@@ -129,7 +129,7 @@ public class GameView : UIBase
             this.controller.OnClickEndGame();
         };
         UITrigger.Get(this.btnEndGame, true).Sound = SoundName.H1;
-        UITrigger.Get(this.btnAddFive, false).onClick = new UITrigger.VoidDelegate(this.OnClickBtnAddFive);
+        UITrigger.Get(this.btnAddFive, false).onClick = this.OnClickBtnAddFive;
         this.maskImg = this.Root.FindChild("Mask/Image");
         float width = this.Root.GetComponent<RectTransform>().rect.width;
         Debug.Log(">>>GameView:" + this.Root.GetComponent<RectTransform>().rect.width);
@@ -154,9 +154,9 @@ public class GameView : UIBase
         this.txtSupplyFree = this.Root.GetChildComponent<Text>("BottomArea/ObjFive/FiveCoin/SupplyFree");
         this.objDotGroup = this.Root.FindChild("TopArea/LevelStreak/StreakDot/DotGroup");
         this.objBtnMenu = this.Root.FindChild("BottomUI/Menu/BtnMenu");
-        UITrigger.Get(this.objBtnMenu, true).onClick = new UITrigger.VoidDelegate(this.OnClickBtnMenu);
+        UITrigger.Get(this.objBtnMenu, true).onClick = this.OnClickBtnMenu;
         this.objBtnCoin = this.Root.FindChild("TopArea/CoinGroup/BtnCoin");
-        UITrigger.Get(this.objBtnCoin, true).onClick = new UITrigger.VoidDelegate(this.OnClickBtnCoin);
+        UITrigger.Get(this.objBtnCoin, true).onClick = this.OnClickBtnCoin;
         this.objCoinIcon = this.Root.FindChild("TopArea/CoinGroup/CoinIcon");
         this.coinGroup = new GameObject[5];
         this.aniStreakJump = this.Root.GetChildComponent<Animator>("TopArea/LevelStreak/StreakDot");
@@ -228,7 +228,7 @@ public class GameView : UIBase
             this.ShowTable();
             float rPos = this.model.InitLR();
             this.SetEndPos(rPos);
-        }, new object[0]);
+        });
     }
 
     private void SetEndPos(float pos)
@@ -413,7 +413,7 @@ public class GameView : UIBase
         Singleton<TimeManager>.Instance.AddOnceTimer(0.5f, false, delegate (object[] arg)
         {
             GlobalRunningData.isInAni = false;
-        }, new object[0]);
+        });
     }
 
     public void OnAddStreakCoin(StreakData sD, int num, bool needDouble)
@@ -442,7 +442,7 @@ public class GameView : UIBase
                             SingletonManager<ObjectPool>.Instance.RecyleObject("Item/AddStreakCoin", coin);
                         });
                     }
-                }, new object[0]);
+                });
             }
             Singleton<TimeManager>.Instance.AddOnceTimer(0.5f, false, delegate (object[] x)
             {
@@ -452,12 +452,12 @@ public class GameView : UIBase
                 animator1 = animator2;
                 animator1.SetInteger(streakAnimatorHash, 1);
                 EventSingleton<EventManager>.Instance.dispatchEvent(EventName.RefreshStreak);
-            }, new object[0]);
+            });
             Singleton<TimeManager>.Instance.AddOnceTimer(1.5f, false, delegate (object[] x)
             {
                 SingletonManager<CoinManager>.Instance.AddCoin(num);
                 Singleton<SoundManager>.Instance.PlaySound("S5");
-            }, new object[0]);
+            });
             Singleton<TimeManager>.Instance.AddOnceTimer(2f, false, delegate (object[] x)
             {
 				GlobalRunningData.isInAni = false;
@@ -469,8 +469,8 @@ public class GameView : UIBase
                 {
                     EventSingleton<EventManager>.Instance.dispatchEvent(EventName.BeginWinCalculate);
                 }
-            }, new object[0]);
-        }, new object[0]);
+            });
+        });
     }
 
     public void AddBottomCardByStreak(StreakData sD, int num)
@@ -500,7 +500,7 @@ public class GameView : UIBase
                 AddMoreBottomCard(sD, i, num);
             }
             EventSingleton<EventManager>.Instance.dispatchEvent(EventName.RefreshStreak);
-        }, new object[0]);
+        });
     }
 
     public void AddBottomCardByMoreFive(int addNum)
@@ -535,7 +535,7 @@ public class GameView : UIBase
             model.addBottomList.Push(model.bottomList.Count);
             model.AddBottomListAtLast(tc, true);
             cardObjList.Add(go);
-        }, new object[0]);
+        });
 
         go.transform.DOLocalMoveX(262, 1f).OnComplete(delegate ()
         {
@@ -903,7 +903,7 @@ public class GameView : UIBase
         {
             controller.OnClickAddFive();
             GlobalRunningData.isInAni = false;
-        }, new object[0]);
+        });
     }
 
     public void UpdatePropAfford(int num)
@@ -944,7 +944,7 @@ public class GameView : UIBase
                 Singleton<TimeManager>.Instance.AddOnceTimer(i * 0.2f, false, delegate (object[] x)
                 {
                     Singleton<SoundManager>.Instance.PlaySound("U6");
-                }, new object[0]);
+                });
             }
         }
         lastProgress = progress;
@@ -1077,7 +1077,7 @@ public class GameView : UIBase
                     model.CheckBonusWithoutF(null);
                 });
             }
-        }, new object[0]);
+        });
     }
 
     public Vector3 GetLockPos(int lockIndex, int itemIndex)
@@ -1100,19 +1100,19 @@ public class GameView : UIBase
                 Singleton<TimeManager>.Instance.AddOnceTimer(0.2f, false, delegate (object[] y)
                 {
                     Singleton<SoundManager>.Instance.PlaySound("S15");
-                }, new object[0]);
+                });
                 transWild.DOLocalMoveY(0f, 0.3f).SetDelay(0.2f).OnComplete(delegate ()
                 {
                     model.curCoreCard.SetSuper();
                     RefreshCoreCard(ResourceDef.CARD_FACE_SUPER);
                     transWild.gameObject.SetActive(false);
                     wildAnimator.Play("idle");
-                    transWild.transform.localPosition = new Vector3(195.3f, 36.4f, 0);
+                    transWild.localPosition = new Vector3(195.3f, 36.4f, 0);
                     GlobalRunningData.isInAni = false;
                     GlobalRunningData.inPropAni = false;
                 });
             });
-        }, new object[0]);
+        });
     }
 
     public void AddCoins(Vector3 pos, int num, bool needDouble)
@@ -1131,7 +1131,7 @@ public class GameView : UIBase
         Singleton<TimeManager>.Instance.AddOnceTimer(1f, false, delegate (object[] x)
         {
             SingletonManager<ObjectPool>.Instance.RecyleObject("Item/AddCoin", go);
-        }, new object[0]);
+        });
     }
 
     public void ShowSuperFistly()

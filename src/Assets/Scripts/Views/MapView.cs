@@ -819,9 +819,7 @@ public class MapView : UIBase
     // 一键定位
     void OnClickBtnCurrent(GameObject obj)
     {
-        int tempX;
-
-        tempX = levelDic[curChooseLv].centerX;
+        int tempX = levelDic[curChooseLv].centerX;
 
         if (tempX >= 0)
         {
@@ -1086,7 +1084,7 @@ public class MapView : UIBase
 
         GameData.GetInstance().SetInt("last_harvest_upload_count", tempCount);
 
-        int dayCount = (int)(DateTime.UtcNow - TimeUtils.ConvertLongToDateTime(GameData.GetInstance().GetLong("first_play_game_time", 0))).Days + 1;
+        int dayCount = (DateTime.UtcNow - TimeUtils.ConvertLongToDateTime(GameData.GetInstance().GetLong("first_play_game_time", 0))).Days + 1;
         StaticsUploader.Upload103("tripeaks_timebonus_click", tempCount.ToString(), string.Empty, dayCount.ToString());
     }
 

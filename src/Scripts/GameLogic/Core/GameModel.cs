@@ -98,10 +98,8 @@ public class GameModel : Singleton<GameModel> {
         bonusWithoutFList = new List<TableCard>();
         btExchangeRate = CARD_EXCHANGE_RATE;
         bonusCallQueue = new Queue<CallBack>();
-        string str = "28ff0000";
-        redChangeColor = str.HexToColor();
-        str = "28001a40";
-        blackChangeColor = str.HexToColor();
+        redChangeColor = "28ff0000".HexToColor();
+        blackChangeColor = "28001a40".HexToColor();
     }
     public void Init() {//一条龙链接各关卡时用到 
         tableList.Clear();
@@ -264,17 +262,15 @@ public class GameModel : Singleton<GameModel> {
                 if (rand < btExchangeRate) {//把换牌的概率变成百分比 随机取到一个值 低于btExchangeRate则换牌 并每次刷新提高换牌概率
                                             //倒数第2张和底牌堆循环 或者找卡组堆
                     for (int j = 0; j < bottomList.Count - 2; j++) {
-                        {
-                            TableCard btcard = bottomList[j];
-                            if (CheckCardEliminateable(btcard)) {
-                                //两张牌交换信息
-                                int lastTwoNum = lastTwo.GetNum();
-                                int lastTwoColor = lastTwo.GetColor();
-                                lastTwo.SetInfo(new CardInfo(btcard.GetNum(), btcard.GetColor()));
-                                bottomList[j].SetInfo(new CardInfo(lastTwoNum, lastTwoColor));
-                                Debug.Log(">>>从底牌堆找到了：" + lastTwo.GetNum());
-                                return;
-                            }
+                        TableCard btcard = bottomList[j];
+                        if (CheckCardEliminateable(btcard)) {
+                            //两张牌交换信息
+                            int lastTwoNum = lastTwo.GetNum();
+                            int lastTwoColor = lastTwo.GetColor();
+                            lastTwo.SetInfo(new CardInfo(btcard.GetNum(), btcard.GetColor()));
+                            bottomList[j].SetInfo(new CardInfo(lastTwoNum, lastTwoColor));
+                            Debug.Log(">>>从底牌堆找到了：" + lastTwo.GetNum());
+                            return;
                         }
                     }
                     //卡组堆
@@ -310,9 +306,8 @@ public class GameModel : Singleton<GameModel> {
     }
     bool CheckCardEliminateable(int _num) {
         bool canEliminate = false;
-        List<TableCard> clickAbleList = new List<TableCard>();
         //点击列表可能是随时变化的
-        clickAbleList = GetCanClickList();
+        List<TableCard> clickAbleList = GetCanClickList();
         for (int i = 0; i < clickAbleList.Count; i++) {
             if (CanEliminate(clickAbleList[i].GetID(), _num)) {//消牌之间相邻
                 //如果场上有百搭牌 且能消除 变色牌只能和百搭变色消除 不能和单独变为黑或红色的板色消除

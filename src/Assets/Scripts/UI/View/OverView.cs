@@ -492,7 +492,7 @@ public class OverView : UIBase
 		{
 			return;
 		}
-		Debug.Log($">>>更新猪状态");
+		Debug.Log(">>>更新猪状态");
 		objOverFlow.SetActive(PigBankController.Instance.IsOverFlow());
 		objFull.SetActive(PigBankController.Instance.IsFull());
 		aniPig.SetBool(FULL_ANIMATION_HASH, PigBankController.Instance.IsFull());

@@ -71,7 +71,7 @@ public class ShopPack : ShopItemBase
         fadeList.Add(imgTag);
         fadeList.Add(ExtendFun.GetChildComponent<Image>(gameObject, "CoinIcon"));
         fadeList.Add(objBtnBuy.GetComponent<Image>());
-        for (var i = 0; i < objProp.transform.childCount; i++)
+        for (var i = 0; i < objProp.childCount; i++)
         {
             fadeList.Add(objProp.GetChild(i).GetComponent<Image>());
             fadeList.Add(ExtendFun.GetChildComponent<Image>(objProp.GetChild(i).gameObject, "Icon"));

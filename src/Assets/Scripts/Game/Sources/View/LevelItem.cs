@@ -85,7 +85,7 @@ public class LevelItem : MonoBehaviour
         bool isUnLocked = levelIndex <= LevelManager.Instance.unLockedLv;
 
         objLocked.SetActive(!isUnLocked);
-        btnUnlock.gameObject.SetActive(isUnLocked);
+        btnUnlock.SetActive(isUnLocked);
         objStarGroup.SetActive(isUnLocked);
 
         bool isCur = levelIndex == GlobalRunningData.lastPlayLv;

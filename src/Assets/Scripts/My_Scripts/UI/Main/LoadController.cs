@@ -14,7 +14,7 @@ public class LoadController : MonoBehaviour
     {
         SDKInit();
         StaticsUploader.Upload103("tripeaks_enters");   //进入游戏
-        CompanySDKInterfaces.Statistics.Upload103Statistics(1889, "open_app", string.Empty, 449.ToString(), string.Empty);
+        CompanySDKInterfaces.Statistics.Upload103Statistics(1889, "open_app", string.Empty, "449", string.Empty);
         Input.multiTouchEnabled = false;
 
         GlobalRunningData.isDebug = false;

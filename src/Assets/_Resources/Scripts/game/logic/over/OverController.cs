@@ -25,7 +25,7 @@ public class OverController : SingletonController<OverController> {
         curLv = GlobalRunningData.lastPlayLv;
         replayCost = SingletonManager<ConfigManager>.Instance.GetLvCost(curLv);
 
-        view = Singleton<UIManager>.Instance.ShowView<OverView>(View.OverView, isWin) as OverView;
+        view = Singleton<UIManager>.Instance.ShowView<OverView>(View.OverView, isWin);
 
         if (isWin) {
             GameData.GetInstance().AddInt("today_win_time", 1);
