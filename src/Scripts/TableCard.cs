@@ -833,8 +833,8 @@ public class TableCard : MonoBehaviour {
 			x = 0;
 			y = 1500f;
 		}else {
-			float sub = Mathf.Pow(curX, 2) + Mathf.Pow(dirY, 2);
-			float param = Mathf.Sqrt(2000000f / sub);
+			float sqrDis = Mathf.Pow(curX, 2) + Mathf.Pow(dirY, 2);
+			float param = Mathf.Sqrt(2000000f / sqrDis);
 			x = tableX + curX * param;
 			y = dirY * param;
 		}

@@ -78,14 +78,14 @@ public class DailyLoginView : UIBase
         objBtnDouble.SetActive(controller.dayIndex < 6);
         objBtnCollect.SetActive(controller.dayIndex < 6);
 
-        GameObject todayDayObj;
+        GameObject dayObj;
         for (int i = 0; i < controller.dayIndex; i++)
         {
-            todayDayObj = objContent.GetChild(i).gameObject;
-            todayDayObj.GetChildComponent<Image>("Title").color = passColor;
-            todayDayObj.GetChildComponent<Image>("Bg").color = passColor;
-            todayDayObj.GetChildComponent<Image>("Hook").color = Color.white;
-            todayDayObj.FindChild("Hook").transform.localScale = Vector3.one;
+            dayObj = objContent.GetChild(i).gameObject;
+            dayObj.GetChildComponent<Image>("Title").color = passColor;
+            dayObj.GetChildComponent<Image>("Bg").color = passColor;
+            dayObj.GetChildComponent<Image>("Hook").color = Color.white;
+            dayObj.FindChild("Hook").transform.localScale = Vector3.one;
         }
 
         if (controller.dayIndex > 6)

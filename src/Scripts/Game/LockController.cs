@@ -103,10 +103,10 @@ public class LockController : SingletonController<LockController>
         }
         for (int i = 0; i < this.data.lockList.Count; i++)
         {
-            GameLock model = this.data.lockList[i].CopyItem();
-            this.curLockDic.Add(model.id, model);
-            GameLock model2 = this.data.lockList[i].CopyItem();
-            this.lockDic.Add(model2.id, model2);
+            GameLock curLock = this.data.lockList[i].CopyItem();
+            this.curLockDic.Add(curLock.id, curLock);
+            GameLock gameLock = this.data.lockList[i].CopyItem();
+            this.lockDic.Add(gameLock.id, gameLock);
         }
 
         this.RefreshWorking();
@@ -335,14 +335,14 @@ public class LockController : SingletonController<LockController>
         }
     }
 
-    private bool UnLock(LockOption ro, int lockIndex, int itemIndex, int lockNum)
+    private bool UnLock(LockOption option, int lockIndex, int itemIndex, int lockNum)
     {
         bool isAllUnlock = false;
         int id = this.workingList[lockIndex];
         GameLock gl = this.lockDic[id];
 
-        ro.hasEliminate = true;
-        ro.AddData(new LockData(id, lockNum, itemIndex));
+        option.hasEliminate = true;
+        option.AddData(new LockData(id, lockNum, itemIndex));
         gl.lockContentList.RemoveAt(itemIndex);
 
         if (ExtendFun.IsListNullOrEmpty(gl.lockContentList))

@@ -427,8 +427,8 @@ public class GameView : UIBase
         }
         Singleton<TimeManager>.Instance.AddOnceTimer(0.33f, false, delegate (object[] arg)
         {
-            int startTime = needDouble ? 2 : 1;
-            for (int i = 0; i < startTime; i++)
+            int flyTimes = needDouble ? 2 : 1;
+            for (int i = 0; i < flyTimes; i++)
             {
                 Singleton<TimeManager>.Instance.AddOnceTimer(i * 0.5f, false, delegate (object[] x)
                 {
@@ -547,8 +547,8 @@ public class GameView : UIBase
                 if (this.model.bonusCallQueue.Count > 0)
                 {
                     GlobalRunningData.isInAni = true;
-                    CallBack a = this.model.bonusCallQueue.Dequeue();
-                    a();
+                    CallBack bonusCall = this.model.bonusCallQueue.Dequeue();
+                    bonusCall();
                 } else
                 {
                     if (this.waitStreakBonus)

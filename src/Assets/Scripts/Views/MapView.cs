@@ -364,16 +364,16 @@ public class MapView : UIBase
 
         lastPlaylvInthisMap = curLv >= startLevel && curLv < startLevel + mapCount * 16;
 
-        int tempStarLv = startLevel;
+        int mapStartLv = startLevel;
 
         //init地图
         for (int i = 0; i < mapCount; i++)
         {
-            int index2 = i % 3;
-            GameObject objMapItem = SingletonManager<ObjectPool>.Instance.GetObject(MAP_PREFAB_PATH + index2);
+            int mapKind = i % 3;
+            GameObject objMapItem = SingletonManager<ObjectPool>.Instance.GetObject(MAP_PREFAB_PATH + mapKind);
             ExtendFun.InitParent(objMapItem, content);
             MapItem mItem = objMapItem.GetComponent<MapItem>();
-            mItem.Init(index2, tempStarLv, i == 0, i == mapCount - 1, mapLength, chapter, i);
+            mItem.Init(mapKind, mapStartLv, i == 0, i == mapCount - 1, mapLength, chapter, i);
 
             mapList.Add(mItem);
 
@@ -384,13 +384,13 @@ public class MapView : UIBase
                 ExtendFun.InitParent(objLevelItem, levelGroup);
                 LevelItem mLevelItem = objLevelItem.GetComponent<LevelItem>();
 
-                mLevelItem.Init(mapLength + Singleton<MapModel>.Instance.mapPosX[index2][j], Singleton<MapModel>.Instance.mapPosY[index2][j], tempStarLv + j);
+                mLevelItem.Init(mapLength + Singleton<MapModel>.Instance.mapPosX[mapKind][j], Singleton<MapModel>.Instance.mapPosY[mapKind][j], mapStartLv + j);
 
-                levelDic.Add(tempStarLv + j, mLevelItem);
+                levelDic.Add(mapStartLv + j, mLevelItem);
             }
 
-            tempStarLv += 16;
-            mapLength += MAP_LENGTH[index2];
+            mapStartLv += 16;
+            mapLength += MAP_LENGTH[mapKind];
         }
 
         mapLength += MAP_HEAD_GAP;

@@ -322,13 +322,13 @@ public class GameModel : Singleton<GameModel> {
     }
     //刷新可点击列表
     private List<TableCard> GetCanClickList() {
-        List<TableCard> cns = new List<TableCard>();
+        List<TableCard> canClickList = new List<TableCard>();
         for (int i = 0; i < inTableList.Count; i++) {
             if (inTableList[i].GetTrigger()) {
-                cns.Add(inTableList[i]);
+                canClickList.Add(inTableList[i]);
             }
         }
-        return cns;
+        return canClickList;
     }
     public void BottomCardChange(int index, bool isRight) {
         //先从后往前，再从前往后依次摆放牌，底边位置和x, y都需要修正

@@ -81,8 +81,8 @@ public class ChapterItem : MonoBehaviour, IPointerDownHandler, IPointerClickHand
 
         imgBG.sprite = ResourceManager.LoadSprite(ResourceDef.RES_SPRITE_CHAPTER_PATH + chapterIndex, true);
 
-        int curChapterCount;
-        int startLvl = Singleton<LevelManager>.Instance.GetStartLevel(chapterIndex, out curChapterCount);
+        int levelCount;
+        int startLvl = Singleton<LevelManager>.Instance.GetStartLevel(chapterIndex, out levelCount);
 
         isLocked = Singleton<LevelManager>.Instance.unLockedLv < startLvl;
 
@@ -94,8 +94,8 @@ public class ChapterItem : MonoBehaviour, IPointerDownHandler, IPointerClickHand
 
         objStarB.SetActive(!isLocked);
         objStarD.SetActive(isLocked);
-        txtStarCount.text = string.Format("{0}/{1}", sumStar, 3 * curChapterCount);
-        txtLevelRange.text = string.Format("Levels {0}~{1}", startLvl, startLvl + curChapterCount - 1);
+        txtStarCount.text = string.Format("{0}/{1}", sumStar, 3 * levelCount);
+        txtLevelRange.text = string.Format("Levels {0}~{1}", startLvl, startLvl + levelCount - 1);
 
 
         if (!unLock)
@@ -141,7 +141,7 @@ public class ChapterItem : MonoBehaviour, IPointerDownHandler, IPointerClickHand
     }
 
     //响应点击
-    public void OnPointerDown(PointerEventData effector2D)
+    public void OnPointerDown(PointerEventData eventData)
     {
         hasDrag = false;
     }

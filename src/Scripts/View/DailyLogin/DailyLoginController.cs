@@ -26,8 +26,8 @@ public class DailyLoginController : SingletonController<DailyLoginController>
 
         today = TimeUtils.DateToInt(DateTime.UtcNow);
 
-        var firstPlay = gd.GetBool("first_show_daily", false);
-        if (!firstPlay)
+        var hasShownDaily = gd.GetBool("first_show_daily", false);
+        if (!hasShownDaily)
         {
             if (GlobalRunningData.isFirstPlayGame)
             {

@@ -8,11 +8,11 @@ public class TableGenerator : Singleton<TableGenerator>
     private LevelData lvData;                               //当前关卡
     public Dictionary<int, CardInfo> tableDict = null;      //当前牌面
     public int AREA_RATE = 70;              //获取消牌区的概率
-    private List<TableGenStruct> cardDic = new List<TableGenStruct>();      //牌面结构信息
+    private List<TableGenStruct> cardList = new List<TableGenStruct>();      //牌面结构信息
     private Dictionary<int, List<TableGenStruct>> layerDic = new Dictionary<int, List<TableGenStruct>>();       //层级信息
 
-    private List<TableGenStruct> xList;        //可消除的卡组集合
-    private List<TableGenStruct> yList;        //不可消除的卡组集合
+    private List<TableGenStruct> eliminableList;        //可消除的卡组集合
+    private List<TableGenStruct> blockedList;        //不可消除的卡组集合
 
     private List<int> layerList;
 
@@ -26,25 +26,25 @@ public class TableGenerator : Singleton<TableGenerator>
     public void GenerateTableCard()
     {
         tableDict = new Dictionary<int, CardInfo>();
-        cardDic = new List<TableGenStruct>();
+        cardList = new List<TableGenStruct>();
         layerDic = new Dictionary<int, List<TableGenStruct>>();
-        xList = new List<TableGenStruct>();
-        yList = new List<TableGenStruct>();
+        eliminableList = new List<TableGenStruct>();
+        blockedList = new List<TableGenStruct>();
         layerList = new List<int>();
         for (int i = 0; i < lvData.cardArr.Length; i++)
         {
-            cardDic.Add(new TableGenStruct(lvData.cardArr[i]));
+            cardList.Add(new TableGenStruct(lvData.cardArr[i]));
         }
         int layer = 0;
-        for (int i = 0; i < cardDic.Count; i++)
+        for (int i = 0; i < cardList.Count; i++)
         {
-            layer = GetCardLayer(cardDic[i].cardData);
+            layer = GetCardLayer(cardList[i].cardData);
             if (!layerDic.ContainsKey(layer))
             {
                 layerDic.Add(layer, new List<TableGenStruct>());
                 layerList.Add(layer);
             }
-            layerDic[layer].Add(cardDic[i]);
+            layerDic[layer].Add(cardList[i]);
         }
         layerList.Sort((x, y) => { return x - y; });
         layer = 0;
@@ -104,7 +104,7 @@ public class TableGenerator : Singleton<TableGenerator>
                         info = CardGroup.Instance.GetAssignColor((int)data.colorType);
                     }
                     //消除区无消除组合则直接排到消除区
-                    if (xList.IsListNullOrEmpty())
+                    if (eliminableList.IsListNullOrEmpty())
                     {
                         if (!tableDict.ContainsKey(data.id))
                         {
@@ -115,10 +115,10 @@ public class TableGenerator : Singleton<TableGenerator>
                     else
                     {
                         bool hasPair = false;
-                        for (int i = 0; i < xList.Count; i++)
+                        for (int i = 0; i < eliminableList.Count; i++)
                         {
-                            if (CanNumEliminate(info.num, tableDict[xList[i].cardData.id].num) &&
-                                !IsFathers(data, xList[i].cardData))
+                            if (CanNumEliminate(info.num, tableDict[eliminableList[i].cardData.id].num) &&
+                                !IsFathers(data, eliminableList[i].cardData))
                             {
                                 if (!tableDict.ContainsKey(data.id))
                                 {
@@ -126,7 +126,7 @@ public class TableGenerator : Singleton<TableGenerator>
                                 }
                                 tableDict[data.id] = info;
                                 tempList[k].isRed = true;
-                                xList.RemoveAt(i);
+                                eliminableList.RemoveAt(i);
                                 hasPair = true;
                                 break;
                             }
@@ -136,12 +136,12 @@ public class TableGenerator : Singleton<TableGenerator>
                         if (!hasPair)
                         {
                             int rate = UnityEngine.Random.Range(0, 100);
-                            if (rate < TableGenerator.Instance.AREA_RATE)
+                            if (rate < AREA_RATE)
                             {
                                 bool findCard = false;
-                                for (int i = 0; i < xList.Count; i++)
+                                for (int i = 0; i < eliminableList.Count; i++)
                                 {
-                                    if (!IsFathers(data, xList[i].cardData))
+                                    if (!IsFathers(data, eliminableList[i].cardData))
                                     {
                                         int index = 0;
                                         CardInfo dataCard = null;
@@ -152,12 +152,12 @@ public class TableGenerator : Singleton<TableGenerator>
                                             {
                                                 break;
                                             }
-                                            if (CanNumEliminate(dataCard.num, tableDict[xList[i].cardData.id].num))
+                                            if (CanNumEliminate(dataCard.num, tableDict[eliminableList[i].cardData.id].num))
                                             {
                                                 tableDict[data.id] = new CardInfo(dataCard.num, data.isRandomColor ? dataCard.color : info.color);
                                                 CardGroup.Instance.ExchangeCard(index, info.num, info.color);
                                                 tempList[k].isRed = true;
-                                                xList.RemoveAt(i);
+                                                eliminableList.RemoveAt(i);
                                                 findCard = true;
                                                 break;
                                             }
@@ -178,11 +178,11 @@ public class TableGenerator : Singleton<TableGenerator>
                                     tableDict.Add(data.id, new CardInfo(0, 0));
                                 }
                                 tableDict[data.id] = info;
-                                if (!xList.IsListNullOrEmpty())
+                                if (!eliminableList.IsListNullOrEmpty())
                                 {
-                                    var card = xList[0];
-                                    yList.Add(card);
-                                    xList.RemoveAt(0);
+                                    var card = eliminableList[0];
+                                    blockedList.Add(card);
+                                    eliminableList.RemoveAt(0);
                                 }
                             }
                         }
@@ -205,7 +205,7 @@ public class TableGenerator : Singleton<TableGenerator>
         {
             for (int i = 0; i < cd.father.Count; i++)
             {
-                hasFather = hasFather || cd.father[i] == fcd.id || IsFathers(cardDic[cd.father[i]].cardData, fcd);
+                hasFather = hasFather || cd.father[i] == fcd.id || IsFathers(cardList[cd.father[i]].cardData, fcd);
                 if (hasFather)
                 {
                     return true;
@@ -225,7 +225,7 @@ public class TableGenerator : Singleton<TableGenerator>
         var layer = 1;
         for (int i = 0; i < cd.father.Count; i++)
         {
-            layer = Math.Max(layer, GetCardLayer(cardDic[cd.father[i]].cardData) + 1);
+            layer = Math.Max(layer, GetCardLayer(cardList[cd.father[i]].cardData) + 1);
         }
         return layer;
     }
@@ -256,8 +256,8 @@ public class TableGenerator : Singleton<TableGenerator>
             {
                 if (!tempList[i].isRed)
                 {
-                    int index = UnityEngine.Random.Range(0, xList.Count + 1);
-                    xList.Insert(index, tempList[i]);
+                    int index = UnityEngine.Random.Range(0, eliminableList.Count + 1);
+                    eliminableList.Insert(index, tempList[i]);
                 }
             }
         }
@@ -267,19 +267,19 @@ public class TableGenerator : Singleton<TableGenerator>
             {
                 if (!tempList[i].isRed)
                 {
-                    xList.Add(tempList[i]);
+                    eliminableList.Add(tempList[i]);
                 }
             }
         }
 
         //不可消除的放在数组0位置
-        if (!yList.IsListNullOrEmpty())
+        if (!blockedList.IsListNullOrEmpty())
         {
-            for (int i = yList.Count - 1; i >= 0; i--)
+            for (int i = blockedList.Count - 1; i >= 0; i--)
             {
-                TableGenStruct data = yList[i];
-                xList.Insert(0, data);
-                yList.RemoveLast();
+                TableGenStruct data = blockedList[i];
+                eliminableList.Insert(0, data);
+                blockedList.RemoveLast();
             }
         }
     }

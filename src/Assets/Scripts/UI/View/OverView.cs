@@ -10,14 +10,14 @@ public class OverView : UIBase
 
 	private GameObject objBody;
 	private GameObject imgR1;
-	private Text txtText20;
-	private Text txtText1000;
+	private Text txtLvClearCoin;
+	private Text txtTotalCoin;
 	private GameObject objFireWork;
 	private Image imgM2m;
 	private GameObject imgM1;
 	private GameObject imgL1;
 	private GameObject imgL2;
-	private Text txtText50;
+	private Text txtCollectCoin;
 	private GameObject imgR2;
 	private GameObject imgM2;
 	private GameObject objFAIL;
@@ -63,8 +63,8 @@ public class OverView : UIBase
 
 		objBody = Root.FindChild("Bg/Body");
 		imgR1 = objBody.FindChild("R1");
-		txtText20 = objBody.GetChildComponent<Text>("Text 20");
-		txtText1000 = objBody.GetChildComponent<Text>("Text 1000");
+		txtLvClearCoin = objBody.GetChildComponent<Text>("Text 20");
+		txtTotalCoin = objBody.GetChildComponent<Text>("Text 1000");
 
 		objFireWork = Root.FindChild("FireWorks");
 
@@ -72,7 +72,7 @@ public class OverView : UIBase
 		imgM1 = objBody.FindChild("M1");
 		imgL1 = objBody.FindChild("L1");
 		imgL2 = objBody.FindChild("L2");
-		txtText50 = objBody.GetChildComponent<Text>("Text 50");
+		txtCollectCoin = objBody.GetChildComponent<Text>("Text 50");
 		imgR2 = objBody.FindChild("R2");
 		imgM2 = objBody.FindChild("M2");
 		objFAIL = objBody.FindChild("FAIL");
@@ -165,10 +165,10 @@ public class OverView : UIBase
 
 		objNEXT.SetActive(isWin);
 
-		txtText50.text = SingletonManager<CoinManager>.Instance.GetFormatCoin(GlobalRunningData.singleCollected);
+		txtCollectCoin.text = SingletonManager<CoinManager>.Instance.GetFormatCoin(GlobalRunningData.singleCollected);
 
-		txtText20.text = "0";
-		txtText1000.text = SingletonManager<CoinManager>.Instance.GetFormatCoin(GlobalRunningData.singleCollected);
+		txtLvClearCoin.text = "0";
+		txtTotalCoin.text = SingletonManager<CoinManager>.Instance.GetFormatCoin(GlobalRunningData.singleCollected);
 
 		var state = "fail";
 		if (isWin)
@@ -301,14 +301,14 @@ public class OverView : UIBase
 		{
 			addTime++;
 			lvclearCoin += addPer;
-			txtText20.text = SingletonManager<CoinManager>.Instance.GetFormatCoin(lvclearCoin);
-			txtText1000.text = SingletonManager<CoinManager>.Instance.GetFormatCoin(collectCoin + lvclearCoin);
+			txtLvClearCoin.text = SingletonManager<CoinManager>.Instance.GetFormatCoin(lvclearCoin);
+			txtTotalCoin.text = SingletonManager<CoinManager>.Instance.GetFormatCoin(collectCoin + lvclearCoin);
 
 			yield return new WaitForSeconds(0.04f);
 		}
 
-		txtText20.text = SingletonManager<CoinManager>.Instance.GetFormatCoin(GlobalRunningData.levelCleared);
-		txtText1000.text = SingletonManager<CoinManager>.Instance.GetFormatCoin(GlobalRunningData.singleCollected + GlobalRunningData.levelCleared);
+		txtLvClearCoin.text = SingletonManager<CoinManager>.Instance.GetFormatCoin(GlobalRunningData.levelCleared);
+		txtTotalCoin.text = SingletonManager<CoinManager>.Instance.GetFormatCoin(GlobalRunningData.singleCollected + GlobalRunningData.levelCleared);
 
 		yield return null;
 	}

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 public class ShopView : UIBase
 {
-    private const float BG_FACE_TIME = 1f;
+    private const float BG_FADE_TIME = 1f;
     private GameObject objBtnClose;
     private GameObject objMore;
     private GameObject objBody;
@@ -130,7 +130,7 @@ public class ShopView : UIBase
             btnMoreFadeList[i].color = GameConstants.TRANSPARENT_COLOR;
         }
         txtMore.color = GameConstants.TRANSPARENT_COLOR;
-        imgBg.DOFade(1, BG_FACE_TIME).OnComplete(delegate
+        imgBg.DOFade(1, BG_FADE_TIME).OnComplete(delegate
         {
             Singleton<UIManager>.Instance.DoShow(bgView, false);
             for (var i = 0; i < homeItemList.Count; i++)
